@@ -1,0 +1,8 @@
+using UnityEngine;
+/// <summary>
+/// タイムスケールのデバッグ用クラス
+/// </summary>
+public class DebugTimeScaleForPhone : MonoBehaviour
+{
+	
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public interface IPrefsBrokenDetection
+{
+    void OnPrefsBrokenDetected();
+}
+
+public interface IInitializer
+{
+	void OnTriggerInitialize();
+}

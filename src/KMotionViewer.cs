@@ -1,0 +1,10 @@
+/*
+ * Declares an empty component class with no fields or behaviour.
+ */
+using UnityEngine;
+
+
+
+public class KMotionViewer : MonoBehaviour
+{
+}

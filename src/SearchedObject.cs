@@ -1,0 +1,8 @@
+/*
+ * SearchedObject is a plain class that declares no members at all.
+ */
+using UnityEngine;
+
+public class SearchedObject
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class Test : MonoBehaviour
+{
+    public Test()
+    {
+    }
+}
