@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public static class Host
+    public static partial class Host
     {
         public static TextWriter Log = Console.Out;
         public static string SavePath = Path.Combine(Directory.GetCurrentDirectory(), "save");
