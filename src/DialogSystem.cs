@@ -1,0 +1,144 @@
+/*
+ * The common dialogs. CreateDialog opens a window for a dialog ID: its text is the ID's entry in
+ * the localization table (the ID itself when the table has none), formatted with the given texts,
+ * and it has a button for each event up to the last one given (at least one). The loading dialog
+ * shows a progress bar over everything. Dialogs stack; the latest one is in front.
+ */
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+public class DialogSystem : Singleton<DialogSystem>
+{
+    /// <summary>
+    /// ボタンのイベント
+    /// </summary>
+    public struct ButtonEvents
+    {
+        public UnityAction button0event;
+        public UnityAction button1event;
+        public UnityAction button2event;
+        public UnityAction buttonCancel;
+    }
+
+    List<DialogController> _DialogList = new List<DialogController>();
+
+    int _DefaultSortOrder;
+
+    void Awake()
+    {
+        DestroyIfHaveInstance();
+    }
+
+    public void CreateDialog(string dialogID, ButtonEvents events = default(ButtonEvents), string iconID = "", params string[] formatTexts)
+    {
+        var message = Text(dialogID);
+        if (formatTexts != null && formatTexts.Length > 0)
+        {
+            message = string.Format(message, formatTexts);
+        }
+        Open(dialogID, message, iconID, events);
+    }
+
+    /// <summary>
+    /// 拡大表示のダイアログ
+    /// </summary>
+    public void CreateDialogLoupe(ButtonEvents events, string iconID, string[] texts)
+    {
+        Open("Loupe", string.Join("\n", texts), iconID, events);
+    }
+
+    void Open(string dialogID, string message, string iconID, ButtonEvents events)
+    {
+        var obj = new GameObject("Dialog_" + dialogID);
+        obj.AddComponent<RectTransform>();
+        obj.transform.SetParent(GetDeepChildObject("Window").transform, false);
+        foreach (var name in new[] { "Text", "Icon", "Button0", "Button1", "Button2" })
+        {
+            var child = new GameObject(name);
+            child.AddComponent<RectTransform>();
+            child.transform.SetParent(obj.transform, false);
+        }
+        obj.transform.FindChild("Text").gameObject.AddComponent<Text>();
+        obj.transform.FindChild("Icon").gameObject.AddComponent<Image>();
+
+        int buttonCount = events.button2event != null ? 3 : events.button1event != null ? 2 : 1;
+        for (int i = 0; i < 3; i++)
+        {
+            var button = obj.transform.FindChild("Button" + i).gameObject;
+            if (i < buttonCount)
+            {
+                button.AddComponent<Image>();
+                button.AddComponent<Button>();
+            }
+            else
+            {
+                button.SetActive(false);
+            }
+        }
+
+        var controller = obj.AddComponent<DialogController>();
+        controller.Setup(dialogID, message, iconID, buttonCount, events);
+        _DialogList.Add(controller);
+    }
+
+    static string Text(string dialogID)
+    {
+        // getKey leaves the previous result in mResult for an unknown key, so it is cleared first.
+        var table = localization.GetInstance();
+        table.mResult = null;
+        var text = table.getKey(dialogID);
+        return string.IsNullOrEmpty(text) ? dialogID : TextReplace.ReplaceStr(text);
+    }
+
+    public void Remove(DialogController controller)
+    {
+        _DialogList.Remove(controller);
+    }
+
+    public DialogController GetLatestDialogController()
+    {
+        _DialogList.RemoveAll(d => d == null);
+        return _DialogList.Count == 0 ? null : _DialogList[_DialogList.Count - 1];
+    }
+
+    public void OpenLoadingDialog()
+    {
+        SetProgress(0f);
+        GetDeepChildObject("LoadingDialog").SetActive(true);
+    }
+
+    public void CloseLoadingDialog()
+    {
+        GetDeepChildObject("LoadingDialog").SetActive(false);
+    }
+
+    public void SetProgress(float rate)
+    {
+        GetDeepChildComponent<Slider>("LoadingDialog/Progress").value = rate;
+    }
+
+    /// <summary>
+    /// ダイアログを指定の描画順で前に出す
+    /// </summary>
+    public void BeginOverrideSortOrder(int sortOrder)
+    {
+        var canvas = GetComponent<Canvas>();
+        _DefaultSortOrder = canvas.sortingOrder;
+        canvas.overrideSorting = true;
+        canvas.sortingOrder = sortOrder;
+    }
+
+    public void EndOverrideSortOrder()
+    {
+        var canvas = GetComponent<Canvas>();
+        canvas.sortingOrder = _DefaultSortOrder;
+        canvas.overrideSorting = false;
+    }
+
+    public void SetActiveRaycaster(bool isActive)
+    {
+        GetComponent<GraphicRaycaster>().enabled = isActive;
+    }
+}

@@ -1,0 +1,118 @@
+/*
+ * A small state machine keyed by an enum. Each state gets begin, update and end actions through
+ * Add; begin may take the state that was left. SetState ends the current state and begins the new
+ * one at once, even when it is the same state, so re-entering a state runs its begin again.
+ * UpdateState runs the current state's update once. ReloadState ends and begins the current state
+ * again. SetStateMachineName names the machine in its log lines.
+ */
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+[Serializable]
+public class StateMachine<T>
+{
+    public delegate void Method();
+
+    class Actions
+    {
+        public Action<T> Begin;
+        public Action Update;
+        public Action End;
+    }
+
+    Dictionary<T, Actions> _StateList = new Dictionary<T, Actions>();
+
+    bool _IsSet;
+
+    string _Name = string.Empty;
+
+    bool _IsLog;
+
+    /// <summary>
+    /// 現在の状態
+    /// </summary>
+    public T CurrentState { get; private set; }
+
+    /// <summary>
+    /// begin, update and end may each be an Action, a Method or null.
+    /// </summary>
+    public void Add(T state, Delegate begin, Delegate update, Delegate end)
+    {
+        _StateList[state] = new Actions { Begin = pre => Invoke(begin), Update = () => Invoke(update), End = () => Invoke(end) };
+    }
+
+    /// <summary>
+    /// The begin action receives the state that was left.
+    /// </summary>
+    public void Add(T state, Action<T> begin, Delegate update, Delegate end)
+    {
+        _StateList[state] = new Actions { Begin = pre => { if (begin != null) begin(pre); }, Update = () => Invoke(update), End = () => Invoke(end) };
+    }
+
+    static void Invoke(Delegate method)
+    {
+        if (method == null) return;
+        var action = method as Action;
+        if (action != null) { action(); return; }
+        ((Method)method)();
+    }
+
+    public void SetStateMachineName<TOwner>(TOwner owner, string name = "", bool isLog = false)
+    {
+        _Name = typeof(TOwner).Name + name;
+        _IsLog = isLog;
+    }
+
+    /// <summary>
+    /// 状態を変更する
+    /// </summary>
+    public void SetState(T state, bool isLog = false, bool isLogDetail = false)
+    {
+        Actions next;
+        if (!_StateList.TryGetValue(state, out next))
+        {
+            Debug.LogError("[StateMachine][" + _Name + "] " + state + " is not added");
+            return;
+        }
+
+        var pre = CurrentState;
+        if (_IsSet)
+        {
+            _StateList[pre].End();
+        }
+
+        if (_IsLog && isLog)
+        {
+            Debug.Log("[StateMachine][" + _Name + "] " + (_IsSet ? pre.ToString() : "-") + " -> " + state + (isLogDetail ? " (frame " + Time.frameCount + ")" : string.Empty));
+        }
+
+        _IsSet = true;
+        CurrentState = state;
+        next.Begin(pre);
+    }
+
+    /// <summary>
+    /// 現在の状態を更新する
+    /// </summary>
+    public void UpdateState()
+    {
+        if (!_IsSet)
+        {
+            return;
+        }
+        _StateList[CurrentState].Update();
+    }
+
+    /// <summary>
+    /// 現在の状態をやり直す
+    /// </summary>
+    public void ReloadState()
+    {
+        if (!_IsSet)
+        {
+            return;
+        }
+        SetState(CurrentState);
+    }
+}
