@@ -1,0 +1,87 @@
+// Stand-in for the Unity engine (not Unity's code): the host's pointer on UI objects, as an input
+// module would send it, over frames: Tap presses the pointer on an object and releases it in the
+// next frame; Drag presses, moves it over a few frames and releases it. The handlers are found on
+// the object or up its parents.
+using System.Linq;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+    public static partial class Host
+    {
+        const int DragSteps = 4;
+
+        /// <summary>
+        /// A pointer reaches the object unless a CanvasGroup above it stops raycasts or the nearest
+        /// raycaster above it is disabled.
+        /// </summary>
+        static bool Reaches(GameObject target)
+        {
+            bool raycaster = false;
+            for (var t = target.transform; t != null; t = t.parent)
+            {
+                if (t.GetComponents<CanvasGroup>().Any(g => g.enabled && !g.blocksRaycasts)) return false;
+                var casters = t.GetComponents<BaseRaycaster>();
+                if (raycaster || casters.Length == 0) continue;
+                if (!casters.Any(c => c.isActiveAndEnabled)) return false;
+                raycaster = true;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Presses the pointer on the object and runs a frame, then releases it and runs another:
+        /// pointer-down goes to the first handler from the object up, pointer-up and, when the same
+        /// object handles it, pointer-click to the pressed object. False when no handler ran.
+        /// </summary>
+        public static bool Tap(GameObject target)
+        {
+            if (target == null || !target.activeInHierarchy || !Reaches(target)) return false;
+            Vector2 pos = target.transform.position;
+            Pointer(pos, TouchPhase.Began);
+            var data = new PointerEventData(null) { position = pos };
+            var click = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
+            var press = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler) ?? click;
+            Step();
+            Pointer(pos, TouchPhase.Ended);
+            ExecuteEvents.Execute(press, data, ExecuteEvents.pointerUpHandler);
+            if (press != null && press == click) ExecuteEvents.Execute(press, data, ExecuteEvents.pointerClickHandler);
+            Step();
+            return press != null;
+        }
+
+        /// <summary>
+        /// Presses the pointer on the object and runs a frame, then moves it by delta in a few
+        /// steps, a frame each, with begin-drag and drag sent to the drag handler from the object
+        /// up, and releases it in one more frame: pointer-up to the pressed object while still
+        /// dragging, then end-drag.
+        /// </summary>
+        public static void Drag(GameObject target, Vector2 delta)
+        {
+            if (target == null || !target.activeInHierarchy || !Reaches(target)) return;
+            Vector2 start = target.transform.position, pos = start;
+            Pointer(pos, TouchPhase.Began);
+            var data = new PointerEventData(null) { position = pos };
+            var press = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
+            var drag = ExecuteEvents.GetEventHandler<IDragHandler>(target);
+            Step();
+            data.dragging = true;
+            ExecuteEvents.Execute(drag, data, ExecuteEvents.beginDragHandler);
+            for (int i = 1; i <= DragSteps; i++)
+            {
+                var next = start + delta * ((float)i / DragSteps);
+                data.delta = next - pos;
+                data.position = pos = next;
+                Pointer(pos, TouchPhase.Moved);
+                ExecuteEvents.Execute(drag, data, ExecuteEvents.dragHandler);
+                Step();
+            }
+            Pointer(pos, TouchPhase.Ended);
+            data.delta = Vector2.zero;
+            ExecuteEvents.Execute(press, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.Execute(drag, data, ExecuteEvents.endDragHandler);
+            data.dragging = false;
+            Step();
+        }
+    }
+}
