@@ -31,8 +31,9 @@ namespace UnityEngine
 
         /// <summary>
         /// Presses the pointer on the object and runs a frame, then releases it and runs another:
-        /// pointer-down goes to the first handler from the object up, pointer-up and, when the same
-        /// object handles it, pointer-click to the pressed object. False when no handler ran.
+        /// pointer-down goes to the first handler from the object up, pointer-up to the pressed
+        /// object, and pointer-click too when the object is still reached and that is its click
+        /// handler. False when no handler ran.
         /// </summary>
         public static bool Tap(GameObject target)
         {
@@ -40,21 +41,22 @@ namespace UnityEngine
             Vector2 pos = target.transform.position;
             Pointer(pos, TouchPhase.Began);
             var data = new PointerEventData(null) { position = pos };
-            var click = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
-            var press = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler) ?? click;
+            var press = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
             Step();
             Pointer(pos, TouchPhase.Ended);
             ExecuteEvents.Execute(press, data, ExecuteEvents.pointerUpHandler);
-            if (press != null && press == click) ExecuteEvents.Execute(press, data, ExecuteEvents.pointerClickHandler);
+            if (press != null && target.activeInHierarchy && Reaches(target) && press == ExecuteEvents.GetEventHandler<IPointerClickHandler>(target))
+                ExecuteEvents.Execute(press, data, ExecuteEvents.pointerClickHandler);
             Step();
             return press != null;
         }
 
         /// <summary>
         /// Presses the pointer on the object and runs a frame, then moves it by delta in a few
-        /// steps, a frame each, with begin-drag and drag sent to the drag handler from the object
-        /// up, and releases it in one more frame: pointer-up to the pressed object while still
-        /// dragging, then end-drag.
+        /// steps, a frame each, and releases it in one more frame. The drag goes to the drag
+        /// handler from the object up: begin-drag (the pressed object, when another, gets its
+        /// pointer-up there), drag at each step, and at the release pointer-up to the pressed
+        /// object while still dragging, then end-drag. A drag is no click.
         /// </summary>
         public static void Drag(GameObject target, Vector2 delta)
         {
@@ -65,8 +67,12 @@ namespace UnityEngine
             var press = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
             var drag = ExecuteEvents.GetEventHandler<IDragHandler>(target);
             Step();
-            data.dragging = true;
-            ExecuteEvents.Execute(drag, data, ExecuteEvents.beginDragHandler);
+            if (drag != null)
+            {
+                data.dragging = true;
+                ExecuteEvents.Execute(drag, data, ExecuteEvents.beginDragHandler);
+                if (press != drag) { ExecuteEvents.Execute(press, data, ExecuteEvents.pointerUpHandler); press = null; }
+            }
             for (int i = 1; i <= DragSteps; i++)
             {
                 var next = start + delta * ((float)i / DragSteps);
