@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's UI graphics (not Unity's code): Graphic, Text, Image and RawImage
-// keep their colour, text, sprite and texture; nothing is drawn. The state is in fields, which
+// keep their colour, text and sprite; nothing is drawn. The state is in fields, which
 // Instantiate copies.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -55,10 +55,5 @@ namespace UnityEngine.UI
         public Sprite overrideSprite { get { return _OverrideSprite != null ? _OverrideSprite : _Sprite; } set { _OverrideSprite = value; } }
     }
 
-    public class RawImage : MaskableGraphic
-    {
-        Texture _Texture;
-
-        public Texture texture { get { return _Texture; } set { _Texture = value; } }
-    }
+    public class RawImage : MaskableGraphic { }
 }
