@@ -62,9 +62,9 @@ namespace Start
         {
             var target = Host.Find(path);
             if (target == null) { _Out.WriteLine("tap: no active object at " + path); return false; }
+            // Host.Tap runs the press and the release frames itself.
             bool handled = Host.Tap(target);
             if (!handled) _Out.WriteLine("tap: nothing at " + path + " handles a tap");
-            Host.Step();
             return handled;
         }
 

@@ -165,6 +165,7 @@ namespace UnityEngine
         public static Touch[] touches { get { return Touches.ToArray(); } }
         public static bool touchSupported { get { return true; } }
         public static bool multiTouchEnabled { get; set; } = true;
+        public static bool backButtonLeavesApp { get; set; } = true;
         public static Gyroscope gyro { get { return _Gyro; } }
         public static Vector3 acceleration { get { return Vector3.zero; } }
 
