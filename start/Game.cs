@@ -21,6 +21,7 @@ namespace Start
             Host.SavePath = savePath;
             Directory.CreateDirectory(savePath);
             Builders.Register();
+            JavaSide.Register();
         }
 
         /// <summary>Loads build scene <paramref name="index"/> and runs its first frame.</summary>
@@ -48,7 +49,7 @@ namespace Start
                 case "frames": Frames(int.Parse(rest)); break;
                 case "screen": _Out.Write(Screen()); break;
                 case "tap": Tap(rest); break;
-                case "gui": if (!Host.ClickGui(rest)) _Out.WriteLine("gui: no control labelled " + rest); break;
+                case "gui": Gui(rest); break;
                 case "key": Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); Host.Step(); break;
                 case "send": Send(rest); break;
                 case "quit": return false;
@@ -56,6 +57,15 @@ namespace Start
             }
             _Out.Flush();
             return !Host.QuitRequested;
+        }
+
+        /// <summary>Clicks a button of the Android system dialog on screen, else an OnGUI control.</summary>
+        public bool Gui(string label)
+        {
+            if (Host.ClickNativeDialog(label)) { Host.Step(); return true; }
+            if (Host.ClickGui(label)) return true;
+            _Out.WriteLine("gui: no control labelled " + label);
+            return false;
         }
 
         public bool Tap(string path)
@@ -94,6 +104,7 @@ namespace Start
         {
             var text = new StringWriter();
             foreach (var root in Host.Roots) Print(text, root, 0);
+            foreach (var l in Host.NativeDialogLines) text.WriteLine("[Android dialog] " + l);
             return text.ToString();
         }
 

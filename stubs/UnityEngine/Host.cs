@@ -104,6 +104,7 @@ namespace UnityEngine
             Random.Reset();
             GUI.LastPass.Clear();
             NextFrame.Clear();
+            ResetPlatform();
             QuitRequested = false;
         }
     }
