@@ -13,8 +13,6 @@ namespace UnityEngine
 
         public float time { get; set; }
         public float speed { get; set; } = 1f;
-        public string name { get { return _Clip.name; } }
-        public float length { get { return _Clip.length; } }
     }
 
     public sealed class Animation : Behaviour
@@ -77,8 +75,8 @@ namespace UnityEngine
                     if (!s._Playing) continue;
                     s.time += (now - _Synced) * s.speed;
                     bool loops = s._Clip.wrapMode == WrapMode.Loop;
-                    if (loops) s.time = Mathf.Repeat(s.time, s.length);
-                    else if (s.time > s.length || s.time < 0f) { s._Playing = false; s.time = 0f; }
+                    if (loops) s.time = Mathf.Repeat(s.time, s._Clip.length);
+                    else if (s.time > s._Clip.length || s.time < 0f) { s._Playing = false; s.time = 0f; }
                 }
             _Synced = now;
         }

@@ -15,7 +15,7 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal int _FullPathHash, _ShortNameHash;
-        internal float _NormalizedTime, _Length;
+        internal float _NormalizedTime;
 
         /// <summary>True when the name is the state's short name or its full path ("Layer.State").</summary>
         public bool IsName(string name)
@@ -25,9 +25,7 @@ namespace UnityEngine
         }
 
         public int fullPathHash { get { return _FullPathHash; } }
-        public int shortNameHash { get { return _ShortNameHash; } }
         public float normalizedTime { get { return _NormalizedTime; } }
-        public float length { get { return _Length; } }
     }
 
     public class Animator : Behaviour
@@ -164,7 +162,7 @@ namespace UnityEngine
         {
             Sync();
             var l = GetLayer(layerIndex);
-            return new AnimatorStateInfo { _FullPathHash = l.FullPathHash, _ShortNameHash = l.ShortNameHash, _NormalizedTime = l.Time / StateLength, _Length = StateLength };
+            return new AnimatorStateInfo { _FullPathHash = l.FullPathHash, _ShortNameHash = l.ShortNameHash, _NormalizedTime = l.Time / StateLength };
         }
 
         public bool IsInTransition(int layerIndex)
