@@ -23,6 +23,9 @@ namespace UnityEngine
     {
         [SerializeField] Keyframe[] _Keys;
 
+        /// <summary>An empty curve (a real parameterless constructor, for the object copies that need one).</summary>
+        public AnimationCurve() : this(new Keyframe[0]) { }
+
         public AnimationCurve(params Keyframe[] keys)
         {
             _Keys = (Keyframe[])(keys ?? new Keyframe[0]).Clone();
