@@ -33,7 +33,7 @@ public class DialogController : UIMonoBehaviour
             GetDeepChildComponent<Image>("Icon").sprite = AB.AssetBundleManager.LoadAsset<Sprite>("Textures/Images/Icon/" + iconID);
         }
 
-        var actions = new UnityAction[] { events.button0event, events.button1event, events.button2event };
+        var actions = new UnityAction[] { events.button0event, events.button1event, events.button2event, events.button3event };
         for (int i = 0; i < buttonCount; i++)
         {
             var action = actions[i];

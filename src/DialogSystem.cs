@@ -19,7 +19,17 @@ public class DialogSystem : Singleton<DialogSystem>
         public UnityAction button0event;
         public UnityAction button1event;
         public UnityAction button2event;
+        public UnityAction button3event;
         public UnityAction buttonCancel;
+
+        public ButtonEvents(UnityAction button0event = null, UnityAction button1event = null, UnityAction button2event = null, UnityAction button3event = null)
+        {
+            this.button0event = button0event;
+            this.button1event = button1event;
+            this.button2event = button2event;
+            this.button3event = button3event;
+            this.buttonCancel = null;
+        }
     }
 
     List<DialogController> _DialogList = new List<DialogController>();
@@ -54,7 +64,7 @@ public class DialogSystem : Singleton<DialogSystem>
         var obj = new GameObject("Dialog_" + dialogID);
         obj.AddComponent<RectTransform>();
         obj.transform.SetParent(GetDeepChildObject("Window").transform, false);
-        foreach (var name in new[] { "Text", "Icon", "Button0", "Button1", "Button2" })
+        foreach (var name in new[] { "Text", "Icon", "Button0", "Button1", "Button2", "Button3" })
         {
             var child = new GameObject(name);
             child.AddComponent<RectTransform>();
@@ -63,8 +73,8 @@ public class DialogSystem : Singleton<DialogSystem>
         obj.transform.FindChild("Text").gameObject.AddComponent<Text>();
         obj.transform.FindChild("Icon").gameObject.AddComponent<Image>();
 
-        int buttonCount = events.button2event != null ? 3 : events.button1event != null ? 2 : 1;
-        for (int i = 0; i < 3; i++)
+        int buttonCount = events.button3event != null ? 4 : events.button2event != null ? 3 : events.button1event != null ? 2 : 1;
+        for (int i = 0; i < 4; i++)
         {
             var button = obj.transform.FindChild("Button" + i).gameObject;
             if (i < buttonCount)
@@ -103,10 +113,14 @@ public class DialogSystem : Singleton<DialogSystem>
         return _DialogList.Count == 0 ? null : _DialogList[_DialogList.Count - 1];
     }
 
-    public void OpenLoadingDialog()
+    /// <summary>
+    /// isProgress: the progress bar is shown (SetProgress fills it).
+    /// </summary>
+    public void OpenLoadingDialog(bool isProgress = true)
     {
         SetProgress(0f);
         GetDeepChildObject("LoadingDialog").SetActive(true);
+        GetDeepChildObject("LoadingDialog/Progress").SetActive(isProgress);
     }
 
     public void CloseLoadingDialog()

@@ -45,7 +45,7 @@ public class DreamCameraCtrl : MonoBehaviour
 
         // Personal posture with CharacterNoNow 1 swaps the base name for "dreamcam7", giving
         // "dreamcam70" or "dreamcam71".
-        if (type == DreamPLCtrl.SleepingPosture.Personal && Singleton<MainSystem.MainSystem>.Ins.CharacterNoNow == 1)
+        if (type == DreamPLCtrl.SleepingPosture.Personal && Singleton<MainSystem>.Ins.CharacterNoNow == 1)
         {
             playAnim = "dreamcam7";
         }

@@ -195,7 +195,7 @@ public class DreamColliderCtrl : MonoBehaviour
         string android = "_Android";
 
         // Example: CharacterNoNow 0 reads "Data/07Dream/HitJointTable1_hit1_Android".
-        int charNo = Singleton<MainSystem.MainSystem>.Ins.CharacterNoNow + 1;
+        int charNo = Singleton<MainSystem>.Ins.CharacterNoNow + 1;
         System.IO.Stream stream = TextAssetUtility.OpenStream("Data/07Dream/HitJointTable" + charNo + "_hit1" + android);
         using (System.IO.StreamReader reader = new System.IO.StreamReader(stream))
         {

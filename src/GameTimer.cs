@@ -23,6 +23,12 @@ public class GameTimer
         _IsUnscaled = isUnscaled;
     }
 
+    public float LimitTime
+    {
+        get { return _LimitTime; }
+        set { _LimitTime = value; }
+    }
+
     public float TimeRate
     {
         get { return _LimitTime <= 0f ? 1f : _Time / _LimitTime; }

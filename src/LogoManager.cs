@@ -9,6 +9,7 @@
 #define DEFINE_RELEASE
 
 using NativePlugin;
+using UnityEngine;
 
 using System.Collections.Generic;
 

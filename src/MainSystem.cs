@@ -9,7 +9,8 @@
  * picking forms break ties at random.
  */
 using System.Collections.Generic;
-using SoundDefine;
+using static SoundDefine;
+using UnityEngine;
 using UnityEngine.EventSystems;
 
 /// <summary>

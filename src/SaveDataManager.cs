@@ -341,7 +341,7 @@ public partial class SaveDataManager : Singleton<SaveDataManager>
     /// </summary>
     /// <param name="savedata">保存したいデータ</param>
     /// <typeparam name="T">型</typeparam>
-    public void SetSaveData<T>(SaveDataBase savedata)
+    public void SetSaveData<T>(T savedata)
         where T : SaveDataBase
     {
         System.Type t = typeof(T);
@@ -391,7 +391,7 @@ public partial class SaveDataManager : Singleton<SaveDataManager>
                     ret.Add(x.Prefs.PreferenceNameWithExtension);
                 });
         }
-        ret.Add(Preference.RestoreModule.HaveToRestoreFileName);
+        ret.Add(RestoreModule.HaveToRestoreFileName);
         return ret;
     }
 

@@ -6,7 +6,7 @@
  * implement ISceneEventHandler and to the two C# events.
  */
 #define DEFINE_RELEASE
-using MainSystem;
+using static MainSystem;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

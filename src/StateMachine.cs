@@ -1,7 +1,8 @@
 /*
  * A small state machine keyed by an enum. Each state gets begin, update and end actions through
  * Add; begin may take the state that was left. SetState ends the current state and begins the new
- * one at once, even when it is the same state, so re-entering a state runs its begin again.
+ * one at once, even when it is the same state, so re-entering a state runs its begin again; either
+ * call can be skipped with the flags.
  * UpdateState runs the current state's update once. ReloadState ends and begins the current state
  * again. SetStateMachineName names the machine in its log lines.
  */
@@ -67,7 +68,7 @@ public class StateMachine<T>
     /// <summary>
     /// 状態を変更する
     /// </summary>
-    public void SetState(T state, bool isLog = false, bool isLogDetail = false)
+    public void SetState(T state, bool isExecuteEndState = true, bool isExecuteStartState = true)
     {
         Actions next;
         if (!_StateList.TryGetValue(state, out next))
@@ -77,19 +78,22 @@ public class StateMachine<T>
         }
 
         var pre = CurrentState;
-        if (_IsSet)
+        if (_IsSet && isExecuteEndState)
         {
             _StateList[pre].End();
         }
 
-        if (_IsLog && isLog)
+        if (_IsLog)
         {
-            Debug.Log("[StateMachine][" + _Name + "] " + (_IsSet ? pre.ToString() : "-") + " -> " + state + (isLogDetail ? " (frame " + Time.frameCount + ")" : string.Empty));
+            Debug.Log("[StateMachine][" + _Name + "] " + (_IsSet ? pre.ToString() : "-") + " -> " + state);
         }
 
         _IsSet = true;
         CurrentState = state;
-        next.Begin(pre);
+        if (isExecuteStartState)
+        {
+            next.Begin(pre);
+        }
     }
 
     /// <summary>

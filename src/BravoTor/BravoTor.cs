@@ -5,7 +5,7 @@
  * empty label. The EndingPoint overload instead joins a fixed prefix and the enum's own name.
  * Serial, in the BravoTor namespace, holds a single static string value.
  */
-using MainSystem;
+using static MainSystem;
 
 namespace BravoTor
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using MainSystem;
+using static MainSystem;
 
 using Gallery = GallerySystem;
 
@@ -314,8 +314,8 @@ namespace Save
 		public Gallery.GalleryInfo GetCharacterInfo()
 		{
 			Gallery.GalleryInfo galleryInfo = Haruto;
-			if (Singleton<MainSystem.MainSystem>.Ins == null) { return galleryInfo; }
-			if (Singleton<MainSystem.MainSystem>.Ins.CharacterNoNow == 1) {
+			if (Singleton<MainSystem>.Ins == null) { return galleryInfo; }
+			if (Singleton<MainSystem>.Ins.CharacterNoNow == 1) {
 				galleryInfo = Aoi;
 			}
 			return galleryInfo;

@@ -88,6 +88,7 @@ namespace NativePlugin.Cloud
             NOT_FOUND,
             ERROR,
             CONFLICT_ERROR,
+            SUCCESS = OK,
         };
 
         public enum SELECTACTION

@@ -113,6 +113,11 @@ namespace UnityEngine
             return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = (float)lengthSamples / frequency, _Data = new float[lengthSamples * channels] };
         }
 
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
+        {
+            return Create(name, lengthSamples, channels, frequency, stream);
+        }
+
         public bool GetData(float[] data, int offsetSamples)
         {
             if (_Data == null) _Data = new float[samples * channels];

@@ -189,6 +189,7 @@ namespace UnityEngine
                 foreach (var r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (r != null && go.FindComponent(r) == null) AddComponent(go, r);
             var c = (Component)Activator.CreateInstance(type, true);
+            FillSerialized(c);
             c._GameObject = go;
             go._Components.Add(c);
             if (!go._Asset && Suspend == 0 && go.activeInHierarchy && c is MonoBehaviour mb) Wake(mb);
@@ -555,6 +556,7 @@ namespace UnityEngine
             {
                 if (c is Transform || c._Destroyed) continue;
                 var nc = (Component)Activator.CreateInstance(c.GetType(), true);
+                FillSerialized(nc);
                 nc._GameObject = dst;
                 if (c is Behaviour b) ((Behaviour)nc).SetEnabledQuiet(b.enabled);
                 dst._Components.Add(nc);
@@ -576,6 +578,26 @@ namespace UnityEngine
             if (typeof(Delegate).IsAssignableFrom(ft)) return false;
             if (f.DeclaringType.Assembly == typeof(Object).Assembly) return !typeof(Events.UnityEventBase).IsAssignableFrom(ft);
             return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
+        }
+
+        /// <summary>
+        /// As Unity's serializer, leaves no serialized field of the game's null: a string is empty,
+        /// an array or list is empty, a [Serializable] class gets a new instance.
+        /// </summary>
+        static void FillSerialized(object target)
+        {
+            if (target.GetType().Assembly == typeof(Object).Assembly) return;
+            foreach (var f in SerializedFields(target.GetType()))
+            {
+                if (f.GetValue(target) != null) continue;
+                var t = f.FieldType;
+                if (t == typeof(string)) f.SetValue(target, string.Empty);
+                else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(t));
+                else if (!typeof(Object).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface && t.IsDefined(typeof(SerializableAttribute), false)
+                         && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                    f.SetValue(target, Activator.CreateInstance(t, true));
+            }
         }
 
         static IEnumerable<FieldInfo> SerializedFields(Type type)

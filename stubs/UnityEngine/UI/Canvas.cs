@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine's canvas parts (not Unity's code): Canvas, CanvasGroup,
 // CanvasScaler and GraphicRaycaster keep their settings (in fields, which Instantiate copies);
 // nothing is drawn. The raycaster finds the graphics under it whose rectangle holds the pointer.
-// Gizmos draw nothing.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -12,8 +11,14 @@ namespace UnityEngine
     public sealed partial class Canvas : Behaviour
     {
         float _PlaneDistance = 100f;
+        Camera _WorldCamera;
+        int _SortingOrder;
+        bool _OverrideSorting;
 
         public float planeDistance { get { return _PlaneDistance; } set { _PlaneDistance = value; } }
+        public Camera worldCamera { get { return _WorldCamera; } set { _WorldCamera = value; } }
+        public int sortingOrder { get { return _SortingOrder; } set { _SortingOrder = value; } }
+        public bool overrideSorting { get { return _OverrideSorting; } set { _OverrideSorting = value; } }
     }
 
     /// <summary>Alpha, interaction and raycast blocking for the UI below it.</summary>
@@ -27,12 +32,6 @@ namespace UnityEngine
         public bool blocksRaycasts { get { return _BlocksRaycasts; } set { _BlocksRaycasts = value; } }
     }
 
-    public static class Gizmos
-    {
-        /// <summary>Nothing is drawn, so the colour is not kept.</summary>
-        public static Color color { set { } }
-        public static void DrawLine(Vector3 from, Vector3 to) { }
-    }
 }
 
 namespace UnityEngine.UI

@@ -48,8 +48,12 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         Sprite _Sprite, _OverrideSprite;
+        float _FillAmount = 1f;
 
         public Sprite sprite { get { return _Sprite; } set { _Sprite = value; } }
+
+        /// <summary>The shown share of a filled image, kept within 0 to 1.</summary>
+        public float fillAmount { get { return _FillAmount; } set { _FillAmount = Mathf.Clamp01(value); } }
 
         /// <summary>The sprite shown: the override when one is set, else the sprite.</summary>
         public Sprite overrideSprite { get { return _OverrideSprite != null ? _OverrideSprite : _Sprite; } set { _OverrideSprite = value; } }
