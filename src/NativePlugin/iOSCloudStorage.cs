@@ -18,6 +18,7 @@ using System.Security.Cryptography;
 using UnityEngine;
 using NativePlugin;
 using NativePlugin.Cloud;
+using Status = NativePlugin.Cloud.CloudStorage.STATUS;
 namespace NativePlugin
 {
     public class iOSCloudStorage : CloudStorage
