@@ -24,21 +24,21 @@ public class SoundTest : MonoBehaviour
     public void func0()
     {
         SoundMan.RequestBGM(
-            _ID:BGMID
+            id:BGMID
             );
     }
 
     public void func1()
     {
         SoundMan.RequestSE(
-            _ID: SEID
+            id: SEID
             );
     }
 
     public void func2()
     {
         SoundMan.RequestVoice(
-            _IDs: VoiceNames
+            voicelist: VoiceNames
             );
     }
 }
