@@ -8,6 +8,7 @@
  * save data, and GalleryInfo holds the seen flags for the save file.
  */
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
@@ -308,9 +309,9 @@ public class GallerySystem : BaseSystem
 
             var Galleryymmy = ToGalleryData(data.ID);
 
-            // Normal gallery entries use the numbered dialog; every other gallery type opens the
-            // loupe dialog, with the same name and description arguments.
-            if (Galleryymmy.GalleryType == ItemMan.ItemGalleryData.ItemGalleryType.Normal)
+            // Gallery entries without an image use the numbered dialog; every other gallery type
+            // opens the loupe dialog, with the same name and description arguments.
+            if (Galleryymmy.GalleryType == ItemMan.ItemGalleryType.None)
             {
                 Singleton<DialogSystem>.Ins.CreateDialog(dialogID, btnEvent, data.IconID, new string[] { data.Name, data.Description });
                 _IsItemDialog = true;

@@ -46,6 +46,14 @@ public class GalleryVisitMan : InitSingleton<GalleryVisitMan>
 	/// </summary>
 	public override void OnTriggerInitialize()
 	{
+		// One entry per visit-table row, in table order, with the flags saved at that position.
+		DataList.Clear();
+		var data = SaveDataManager.I.GetSaveData<Save.NewVisitData>();
+		var table = Singleton<VisitTableMan>.Ins.TableDataList;
+		for (int idx = 0; idx < table.Count; idx++)
+		{
+			DataList.Add(table[idx].ID, new Data(data.NewFlag.GetFlag(idx), data.HaveFlag.GetFlag(idx)));
+		}
 	}
 
 	/// <summary>

@@ -110,9 +110,9 @@ public class ItemMan : InitSingleton<ItemMan>
         // Stops an empty event ID from matching every item whose event column is empty.
         if (eventID == string.Empty) { return; }
         var itemList = new List<ItemData>();
-        // Yuli matches against UseEventID, and every other character against UseEventIDAoi. Each
+        // Haruto matches against UseEventID, and every other character against UseEventIDAoi. Each
         // matching item is used up by one.
-        if (UIMan.CurrentChara == UIDef.Chara.Yuli)
+        if (UIMan.CurrentChara == UIDef.Chara.Haruto)
         {
             itemList = DataList.Where((d) => d.UseEventID == eventID).ToList();
         }

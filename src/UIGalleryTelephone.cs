@@ -415,8 +415,8 @@ public class UIGalleryTelephone : UIMonoBehaviour
         }
 
         /// <summary>
-        /// Requests the entry's BGM on the first update and returns to Alloc at once, without
-        /// waiting for the music.
+        /// Requests the entry's BGM on the first update and goes on to the following entry at once,
+        /// without waiting for the music.
         /// </summary>
         private void SetupStateBGM()
         {
@@ -427,6 +427,7 @@ public class UIGalleryTelephone : UIMonoBehaviour
             var onUpdate = new System.Action(() =>
             {
                 SoundMan.RequestBGM(_event.SoundBGMID, null);
+                _nextEventID = NextEventID();
                 _stateMachine.SetState(State.Alloc, true, true);
             });
             var onExit = new System.Action(() =>
@@ -462,7 +463,7 @@ public class UIGalleryTelephone : UIMonoBehaviour
         }
 
         /// <summary>
-        /// Goes back to Alloc on its first update.
+        /// Goes on to the following entry on its first update.
         /// </summary>
         private void SetupStateWait()
         {
@@ -472,6 +473,7 @@ public class UIGalleryTelephone : UIMonoBehaviour
             });
             var onUpdate = new System.Action(() =>
             {
+                _nextEventID = NextEventID();
                 _stateMachine.SetState(State.Alloc, true, true);
             });
             var onExit = new System.Action(() =>

@@ -33,7 +33,7 @@ public class UIGalleryTop : UIMonoBehaviour
 		_VoiceStillButton = AddDeepChildComponent<UIGalleryTopButton>("panel/Button02");
 
 		// アイコンの切り替え設定を行う
-		string spriteName = (UIMan.CurrentChara == UIDef.CharacterId.RIO) ? "T_ContentsIcon_Still" : "T_ContentsIcon_Still_Aoi";
+		string spriteName = (UIMan.CurrentChara == UIDef.Chara.Haruto) ? "T_ContentsIcon_Still" : "T_ContentsIcon_Still_Aoi";
 		_StillButton.SetIcon(spriteName);
 	}
 

@@ -36,7 +36,7 @@ public class UIGalleryTopButton : UIButton
 	/// </summary>
 	public void SetIcon(string spriteName)
 	{
-		var icon = this.GetDeepChildComponent<Image>("Icon ");
+		var icon = this.GetDeepChildComponent<Image>("Icon");
 		icon.sprite = ResourceManager.GetSprite(spriteName);
 	}
 }
