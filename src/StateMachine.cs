@@ -51,6 +51,14 @@ public class StateMachine<T>
         _StateList[state] = new Actions { Begin = pre => { if (begin != null) begin(pre); }, Update = () => Invoke(update), End = () => Invoke(end) };
     }
 
+    /// <summary>
+    /// A state with no actions.
+    /// </summary>
+    public void Add(T state)
+    {
+        Add(state, null, null, null);
+    }
+
     static void Invoke(Delegate method)
     {
         if (method == null) return;
