@@ -50,6 +50,11 @@ public class AdventureMenu : MonoBehaviour
         SetupStateMachine();
     }
 
+    private void OnGUI()
+    {
+        _StateMachine.UpdateState();
+    }
+
     private void LoadCharacterData(int chara)
     {
         SaveDataManager.I.LoadInGameData();
@@ -281,6 +286,16 @@ public class AdventureMenu : MonoBehaviour
                 isReturn = true;
             }
             GUILayout.EndArea();
+
+            if (isEvent)
+            {
+                SceneManager.LoadScene(4, LoadSceneMode.Additive);
+                _StateMachine.SetState(State.InGame, true, true);
+            }
+            else if (isReturn)
+            {
+                _StateMachine.SetState(State.CharaSelect, true, true);
+            }
         };
 
         System.Action exit = () =>
@@ -309,6 +324,11 @@ public class AdventureMenu : MonoBehaviour
             }
 
             GUILayout.EndArea();
+
+            if (isReturnEvent)
+            {
+                _StateMachine.SetState(State.EventSelect, true, true);
+            }
         };
 
         System.Action exit = () =>

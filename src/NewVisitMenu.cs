@@ -54,6 +54,37 @@ public class NewVisitMenu : MonoBehaviour
         }
     }
 
+    void OnGUI()
+    {
+        // キャラを選び、面会IDを選んで開始する
+        GUILayout.BeginArea(new Rect(0f, 0f, Screen.width * 0.9f, Screen.height * 0.9f));
+        GUILayout.Space(25f);
+        if (GUILayout.Button("ハルト", GUILayout.Width(150), GUILayout.MinHeight(30)))
+        {
+            SelectCharaNo = 0;
+            SelectIdx = 0;
+        }
+        if (GUILayout.Button("アオイ", GUILayout.Width(150), GUILayout.MinHeight(30)))
+        {
+            SelectCharaNo = 1;
+            SelectIdx = 0;
+        }
+
+        GUILayout.Label("再生する面会ID");
+        ScrollViewVector = GUILayout.BeginScrollView(ScrollViewVector, GUILayout.Width(220), GUILayout.Height(300));
+        SelectIdx = GUILayout.SelectionGrid(SelectIdx, VisitIDList[SelectCharaNo].ToArray(), 1,
+            GUILayout.Width(180), GUILayout.Height(40 * VisitIDList[SelectCharaNo].Count));
+        GUILayout.EndScrollView();
+
+        // 開始は一度だけ
+        if (GUILayout.Button("面会開始", GUILayout.Width(200), GUILayout.Height(40)) && !isChange)
+        {
+            isChange = true;
+            StartCoroutine(Change());
+        }
+        GUILayout.EndArea();
+    }
+
     IEnumerator Change()
     {
         Singleton<VisitTableMan>.Ins.SetVisitDebug(VisitIDList[SelectCharaNo][SelectIdx]);

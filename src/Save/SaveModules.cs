@@ -349,7 +349,7 @@ namespace Save
 		/// <summary>
 		/// 購入しているかどうか[ID指定版]
 		/// </summary>
-		public bool GetIsBuy(string id, bool isFullPack = false, UIDef.Chara fullPackChara = UIDef.Chara.Brother)
+		public bool GetIsBuy(string id, bool isFullPack = false, UIDef.Chara fullPackChara = UIDef.Chara.Haruto)
 		{
 			ShopItemMan.SaveData save = InPurchaseList.FirstOrDefault(p => p.ID == id);
 			if (save == null) return false;
