@@ -151,9 +151,12 @@ public class AdventureMan : InitSingleton<AdventureMan>
 	{
 		var data = SaveDataManager.I.GetSaveData<Save.AdventureData>();
 		data.SelectCafeList.Clear();
-		foreach (var id in Utility.Shuffle(_CafeItemList.ToArray()).Take(CafeItemNum))
+		var candidates = new List<string>(_CafeItemList);
+		while (data.SelectCafeList.Count < CafeItemNum && candidates.Count > 0)
 		{
-			data.SelectCafeList.Add(id, false);
+			int idx = UnityEngine.Random.Range(0, candidates.Count);
+			data.SelectCafeList.Add(candidates[idx], false);
+			candidates.RemoveAt(idx);
 		}
 		SaveDataManager.I.SetSaveData<Save.AdventureData>(data);
 	}

@@ -1,7 +1,7 @@
 /*
  * Debug screen for visit scenes: Start reads two visit-ID lists from text assets, one per
- * character. Change sends the selected ID to VisitTableMan, then loads the scene at build index 5
- * behind a black fade.
+ * character. OnGUI picks the character and one ID of its list; Change sends the selected ID to
+ * VisitTableMan, then loads the scene at build index 5 behind a black fade.
  */
 using System.Collections;
 using System.Collections.Generic;
