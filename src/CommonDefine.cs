@@ -13,6 +13,8 @@ public static class SoundDefine
 		BGM_MYROOM_STOP_QUICK = 4,    //マイルーム即時ストップ
 
 		BGM_TITLE_PLAY = 5,    //タイトルBGM再生
+		BGM_TITLE_CM025 = 6,    //タイトルBGM再生（CM025）
+		BGM_TITLE_Voice = 7,    //タイトルボイス再生
 		BGM_TITLE_STOP = 9,    //タイトルBGMストップ
 
 		BGM_MINIGAME_PLAY = 11,    //ミニゲームBGM再生
