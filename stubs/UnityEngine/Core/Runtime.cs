@@ -34,6 +34,8 @@ namespace UnityEngine
         internal static int Frame;
 
         static readonly List<Coroutine> Coroutines = new List<Coroutine>();
+        /// <summary>Behaviours waiting for Start, in the order they woke (as Unity calls Start).</summary>
+        static readonly List<MonoBehaviour> PendingStart = new List<MonoBehaviour>();
         static readonly List<InvokeEntry> Invokes = new List<InvokeEntry>();
         static readonly List<Object> PendingDestroy = new List<Object>();
         static readonly List<KeyValuePair<float, Object>> DelayedDestroy = new List<KeyValuePair<float, Object>>();
@@ -44,7 +46,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             Loaded.Clear(); DontDestroy.Roots.Clear(); Active = null; Building = null; Suspend = 0; AssetBuild = 0; Frame = 0;
-            Coroutines.Clear(); Invokes.Clear(); PendingDestroy.Clear(); DelayedDestroy.Clear();
+            Coroutines.Clear(); Invokes.Clear(); PendingDestroy.Clear(); DelayedDestroy.Clear(); PendingStart.Clear();
         }
 
         #region tree
@@ -208,6 +210,7 @@ namespace UnityEngine
             if (!mb._Destroyed && mb.enabled && !mb._OnEnabled && mb.gameObject.activeInHierarchy)
             {
                 mb._OnEnabled = true;
+                if (!mb._Started && !PendingStart.Contains(mb)) PendingStart.Add(mb);
                 Message(mb, "OnEnable");
             }
         }
@@ -323,11 +326,13 @@ namespace UnityEngine
         {
             for (int guard = 0; guard < 16; guard++)
             {
-                var pending = Behaviours().Where(mb => !mb._Started).ToList();
-                if (pending.Count == 0) return;
-                foreach (var mb in pending)
+                PendingStart.RemoveAll(mb => mb._Destroyed || mb._Started);
+                var ready = PendingStart.Where(mb => mb.isActiveAndEnabled).ToList();
+                if (ready.Count == 0) return;
+                foreach (var mb in ready)
                 {
-                    if (mb._Started || !mb.isActiveAndEnabled) continue;
+                    PendingStart.Remove(mb);
+                    if (mb._Started || mb._Destroyed || !mb.isActiveAndEnabled) continue;
                     mb._Started = true;
                     Message(mb, "Start");
                 }
