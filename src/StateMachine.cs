@@ -1,6 +1,6 @@
 /*
  * A small state machine keyed by an enum. Each state gets begin, update and end actions through
- * Add; begin may take the state that was left. SetState ends the current state and begins the new
+ * Add; begin may take the state that was left and end the state that comes next. SetState ends the current state and begins the new
  * one at once, even when it is the same state, so re-entering a state runs its begin again; either
  * call can be skipped with the flags.
  * UpdateState runs the current state's update once. ReloadState ends and begins the current state
@@ -19,7 +19,7 @@ public class StateMachine<T>
     {
         public Action<T> Begin;
         public Action Update;
-        public Action End;
+        public Action<T> End;
     }
 
     Dictionary<T, Actions> _StateList = new Dictionary<T, Actions>();
@@ -40,7 +40,7 @@ public class StateMachine<T>
     /// </summary>
     public void Add(T state, Delegate begin, Delegate update, Delegate end)
     {
-        _StateList[state] = new Actions { Begin = pre => Invoke(begin), Update = () => Invoke(update), End = () => Invoke(end) };
+        _StateList[state] = new Actions { Begin = pre => Invoke(begin), Update = () => Invoke(update), End = next => InvokeEnd(end, next) };
     }
 
     /// <summary>
@@ -48,7 +48,7 @@ public class StateMachine<T>
     /// </summary>
     public void Add(T state, Action<T> begin, Delegate update, Delegate end)
     {
-        _StateList[state] = new Actions { Begin = pre => { if (begin != null) begin(pre); }, Update = () => Invoke(update), End = () => Invoke(end) };
+        _StateList[state] = new Actions { Begin = pre => { if (begin != null) begin(pre); }, Update = () => Invoke(update), End = next => InvokeEnd(end, next) };
     }
 
     /// <summary>
@@ -57,6 +57,16 @@ public class StateMachine<T>
     public void Add(T state)
     {
         Add(state, null, null, null);
+    }
+
+    /// <summary>
+    /// An end action may take the state that comes next.
+    /// </summary>
+    static void InvokeEnd(Delegate method, T next)
+    {
+        var action = method as Action<T>;
+        if (action != null) { action(next); return; }
+        Invoke(method);
     }
 
     static void Invoke(Delegate method)
@@ -88,7 +98,7 @@ public class StateMachine<T>
         var pre = CurrentState;
         if (_IsSet && isExecuteEndState)
         {
-            _StateList[pre].End();
+            _StateList[pre].End(state);
         }
 
         if (_IsLog)
