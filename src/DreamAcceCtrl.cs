@@ -5,7 +5,6 @@
  * the matching instance is shown and all others are hidden. AcceID_to_PrefabName and GetJointPath
  * map an id to its prefab name and to its attachment path.
  */
-using FGOTweak;
 using System.Collections.Generic;
 using UnityEngine;
 using AB;

@@ -7,7 +7,6 @@
  * opens its controller and may fade back in. The only direct switch is Menu to Game, with no fade
  * either way.
  */
-using FGOTweak;
 using System;
 using UnityEngine;
 

@@ -11,7 +11,6 @@ using System.Linq.Expressions;
 
 using System;
 using UnityEngine.Collections;
-using PrologueData;
 using UnityEngine.SceneManagement;
 
 
