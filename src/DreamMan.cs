@@ -67,7 +67,7 @@ public class DreamMan : InitSingleton<DreamMan>
 	{
 		if (this != Singleton<DreamMan>.Ins)
 		{
-			Destroy(gameObject);
+			Destroy(this);
 			return;
 		}
 	}

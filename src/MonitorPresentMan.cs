@@ -31,7 +31,7 @@ public class MonitorPresentMan : InitSingleton<MonitorPresentMan>
 	{
 		if (this != Singleton<MonitorPresentMan>.Ins)
 		{
-			Destroy(gameObject);
+			Destroy(this);
 			return;
 		}
 	}

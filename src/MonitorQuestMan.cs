@@ -62,7 +62,7 @@ public class MonitorQuestMan : InitSingleton<MonitorQuestMan>
 	{
 		if (this != Singleton<MonitorQuestMan>.Ins)
 		{
-			Destroy(gameObject);
+			Destroy(this);
 			return;
 		}
 	}

@@ -37,7 +37,7 @@ public class MonitoringGiftList : InitSingleton<MonitoringGiftList>
 	{
 		if (this != Singleton<MonitoringGiftList>.Ins)
 		{
-			Destroy(gameObject);
+			Destroy(this);
 			return;
 		}
 	}
