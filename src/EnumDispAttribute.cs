@@ -1,5 +1,5 @@
 /*
- * Stores one label string for a field or class; the constructor copies it unchanged, so a null
+ * Stores one label string for a field, class or enum; the constructor copies it unchanged, so a null
  * label stays null.
  */
 using System;
@@ -8,7 +8,7 @@ using UnityEngine;
 /// <summary>
 /// エディタ上で値を表示するためのアトリビュート
 /// </summary>
-[AttributeUsage(AttributeTargets.Field | AttributeTargets.Class)]
+[AttributeUsage(AttributeTargets.Field | AttributeTargets.Class | AttributeTargets.Enum)]
 public class EnumDispAttribute : PropertyAttribute
 {
     /// <summary>ラベルのテキスト</summary>

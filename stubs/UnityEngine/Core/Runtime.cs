@@ -171,7 +171,8 @@ namespace UnityEngine
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
             if (go == null || go._Asset) return;
-            var root = go._Transform.root.gameObject;
+            if (go._Transform._Parent != null) { Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects."); return; }
+            var root = go;
             if (root._Scene == DontDestroy) return;
             root._Scene?.Roots.Remove(root);
             root._Scene = null;
