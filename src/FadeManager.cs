@@ -36,6 +36,11 @@ public class FadeManager : Singleton<FadeManager> {
 		WhiteOut,
 	}
 
+	/// <summary>
+	/// Seconds of a black fade whose caller gives none, as long as SceneMan's scene-change fade.
+	/// </summary>
+	const float					DefaultFadeTime		= 0.5f;
+
 	[SerializeField]
 	int							defaultlayer		= 100;
 	[SerializeField]
@@ -197,7 +202,7 @@ public class FadeManager : Singleton<FadeManager> {
 	/// With isForced, the fade starts immediately and every queued task is discarded. Otherwise it
 	/// is appended and runs after any running fade and the tasks already queued.
 	/// </summary>
-	public static void setBlackIn( float sec, bool isForced = false ) {
+	public static void setBlackIn( float sec = DefaultFadeTime, bool isForced = false ) {
 		if( isForced ) {
 			Ins.initBlackIn( sec );
 			Ins.TaskList.Clear();
@@ -210,7 +215,7 @@ public class FadeManager : Singleton<FadeManager> {
 		}
 	}
 
-	public static void setBlackOut( float sec, bool isForced = false ) {
+	public static void setBlackOut( float sec = DefaultFadeTime, bool isForced = false ) {
 		if( isForced ) {
 			Ins.initBlackOut( sec );
 			Ins.TaskList.Clear();

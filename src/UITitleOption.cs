@@ -1376,7 +1376,7 @@ public class UITitleOption : UIMonoBehaviour
             Animator anime = GetDeepChildComponent<Animator>( "../TitleStart" );
             anime.Play( "TitleStartDefault" );
         };
-        _CornerButton.SetAction(update);
+        _CornerButton.SetAction(update.Invoke);
     }
 
     /// <summary>
@@ -1411,7 +1411,7 @@ public class UITitleOption : UIMonoBehaviour
             SoundMan.RequestSE( SoundDefine.SEList.UI_MENUBEEP );
             _StateMachine.SetState(state);
         };
-        button.SetupAction( update );
+        button.SetupAction( update.Invoke );
         _ButtonList.Add(button);
     }
 
