@@ -179,19 +179,19 @@ public class CornerButton : Singleton<CornerButton>
 	/// <summary>
 	/// アクションを登録する.
 	/// </summary>
-	/// <param name="back"></param>
-	/// <param name="log"></param>
-	/// <param name="msg"></param>
-	/// <param name="home"></param>
-	public void SetAction( System.Action back = null, System.Action log = null, System.Action msg = null, System.Action home = null )
+	/// <param name="onClickOption">Back</param>
+	/// <param name="onClickPause">Log</param>
+	/// <param name="onClickAuto">Msg</param>
+	/// <param name="onClickHistory">Home</param>
+	public void SetAction( System.Action onClickOption = null, System.Action onClickPause = null, System.Action onClickAuto = null, System.Action onClickHistory = null )
 	{
 		SetupInit();
 		// Each call replaces all four actions. A parameter left out defaults to null and hides
 		// that button.
-		SetAction( ref _BackButton, ref _IsBack, back, _BackBtnSE );
-		SetAction( ref _LogButton, ref _IsLog, log, _LogBtnSE );
-		SetAction( ref _MsgButton, ref _IsMsg, msg, _MsgBtnSE );
-		SetAction( ref _HomeButton, ref _IsHome, home, _HomeBtnSE );
+		SetAction( ref _BackButton, ref _IsBack, onClickOption, _BackBtnSE );
+		SetAction( ref _LogButton, ref _IsLog, onClickPause, _LogBtnSE );
+		SetAction( ref _MsgButton, ref _IsMsg, onClickAuto, _MsgBtnSE );
+		SetAction( ref _HomeButton, ref _IsHome, onClickHistory, _HomeBtnSE );
 	}
 
 	/// <summary>

@@ -1,9 +1,9 @@
 /*
  * The gift screen of Sabot OS (the GiftChoose state, opened from the timer dialog's gift button).
  * Activate lists the gift items of MonitoringGiftList that the player holds, one button each made
- * from the template GiftList/Null_Btn. Choosing one makes it the requested gift, which the
- * monitoring room hands over, and returns to the main menu; the corner buttons go back without a
- * choice.
+ * from the template GiftList/Null_Btn. Choosing one makes it the requested gift (the
+ * MonitorGiftData save record, which MonitoringGiftList reads) and returns to the main menu; the
+ * corner buttons go back without a choice.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -74,7 +74,10 @@ public class GiftSystem : BaseSystem
 	private void Choose(string itemID)
 	{
 		SoundMan.RequestSE(SoundDefine.SEList.UI_OK);
-		Singleton<MonitoringGiftList>.Ins.RequestGiftID = itemID;
+		// MonitoringGiftList reads the request from this save record.
+		var save = SaveDataManager.I.GetSaveData<Save.MonitorGiftData>();
+		save.RequestGiftID = itemID;
+		SaveDataManager.I.SetSaveData(save);
 		Singleton<SABOT_OS>.Ins.ReturnMainMenu();
 	}
 }

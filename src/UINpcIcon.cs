@@ -3,7 +3,6 @@
  * onto a child "decal" Image. It picks them by reading fixed character positions in the
  * GameObject's name, so the manager must have finished loading first.
  */
-using Fantom;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -6,7 +6,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Fantom;
 
 public class UISabotOsBgParticle : UIMonoBehaviour {
 	[SerializeField]

@@ -5,7 +5,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Fantom;
 using UI;
 
 public class UISabotOsFooter : UIMonoBehaviour {
