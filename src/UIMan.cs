@@ -82,6 +82,60 @@ public class UIMan : Singleton<UIMan>
     /// </summary>
     public static string ExecTutorialID = string.Empty;
 
+    /// <summary>
+    /// ギャラリーから再生する訪問
+    /// </summary>
+    public static VisitTableMan.VisitTableData GlalleryVisitData;
+
+    /// <summary>
+    /// キャラごとのセーブデータがあるか
+    /// </summary>
+    public static bool IsHaveSaveData_Haruto { get { return IsHaveSaveData(UIDef.Chara.Haruto); } }
+    public static bool IsHaveSaveData_Aoi { get { return IsHaveSaveData(UIDef.Chara.Aoi); } }
+
+    static bool IsHaveSaveData(UIDef.Chara chara)
+    {
+        return SaveDataManager.I.GetSaveData<Save.SystemData>().ScenarioData(chara).IsSave;
+    }
+
+    /// <summary>
+    /// 次のエピソード待ち（予告を見たところで止まっている）
+    /// </summary>
+    public static bool IsWaitngMode(UIDef.Chara chara)
+    {
+        return SaveDataManager.I.GetSaveData<Save.SystemData>().ScenarioData(chara).IsNextNoticePlay;
+    }
+
+    /// <summary>
+    /// ストーリーのトピックが届いている
+    /// </summary>
+    public static bool IsScenarioMessage()
+    {
+        return Singleton<TopicMan>.Ins.IsNewTopic(0);
+    }
+
+    /// <summary>
+    /// ストーリー以外のトピックが届いている
+    /// </summary>
+    public static bool IsMessage()
+    {
+        for (int tab = 1; tab < TopicMan.TabNum; tab++)
+        {
+            if (Singleton<TopicMan>.Ins.IsNewTopic(tab)) return true;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// ヘッダーのタブ
+    /// </summary>
+    public static UISaboHeaderTab SaboHeaderTab { get { return UISabotStatusBar.Header.Tab; } }
+
+    /// <summary>
+    /// チュートリアル中
+    /// </summary>
+    public static bool IsTutorial { get { return TutorialController.isActive; } }
+
     void Awake()
     {
         // 重複したものが出来た場合は削除
