@@ -19,6 +19,9 @@ namespace Start
         /// <summary>The title options' button panel for Android.</summary>
         public const string TitleOptionButtonsPrefab = "Prefabs/UI/Title/OptionButtons_Android";
 
+        /// <summary>The build index of the dream's debug menu (DreamTestMenu).</summary>
+        public const int DreamTestMenuScene = 14;
+
         public static void Register()
         {
             RegisterScenes();
@@ -93,7 +96,33 @@ namespace Start
                 root.AddComponent<DreamGameCtrl>();
                 root.AddComponent<DreamResultCtrl>();
                 root.AddComponent<DreamTutorialCtrl>();
+                // DreamCtrl finds the four screen controllers on its own object when it wakes.
                 root.AddComponent<DreamCtrl>();
+                // The game's touch area fills the screen, so a press on it is at the screen's centre.
+                Child(root, "Game/TouchArea").transform.position = new Vector3(Screen.width / 2, Screen.height / 2, 0f);
+
+                // The camera looks at the sleeping character's model, whose joints (placeholders)
+                // stand at the model's origin.
+                var camera = Host.Placeholder("DreamCamera");
+                camera.transform.position = new Vector3(0f, 0f, -3f);
+                camera.AddComponent<Camera>();
+                camera.AddComponent<Animator>();
+                camera.AddComponent<DreamCameraCtrl>();
+                var model = Host.Placeholder("DreamModel");
+                var pl = Child(model, "PL");
+                pl.AddComponent<DreamAcceCtrl>();
+                pl.AddComponent<DreamPLCtrl>();
+                Child(model, "NearHitCollider").AddComponent<SphereCollider>();
+                Child(model, "FarHitCollider").AddComponent<SphereCollider>();
+                Child(model, "ColliderCtrl").AddComponent<DreamColliderCtrl>();
+            });
+
+            // DreamTestMenu's scene is not in SceneDefine: it follows the debug menus 9 to 13. The
+            // scene holds the Common prefab, which the menu doesn't make itself.
+            Host.RegisterScene(DreamTestMenuScene, "DreamTestMenu", () =>
+            {
+                Object.Instantiate(Resources.Load<GameObject>("Prefabs/Common")).name = "Common";
+                Host.Placeholder("DreamTestMenu").AddComponent<DreamTestMenu>();
             });
 
             Host.RegisterScene(SceneDefine.AdventureMenu, "AdventureMenu", () =>

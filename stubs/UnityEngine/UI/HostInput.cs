@@ -42,13 +42,14 @@ namespace UnityEngine
             Pointer(pos, TouchPhase.Began);
             var data = new PointerEventData(null) { position = pos };
             var press = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
+            bool handled = press != null;
             Step();
             Pointer(pos, TouchPhase.Ended);
             ExecuteEvents.Execute(press, data, ExecuteEvents.pointerUpHandler);
             if (press != null && target.activeInHierarchy && Reaches(target) && press == ExecuteEvents.GetEventHandler<IPointerClickHandler>(target))
                 ExecuteEvents.Execute(press, data, ExecuteEvents.pointerClickHandler);
             Step();
-            return press != null;
+            return handled;
         }
 
         /// <summary>
