@@ -2,7 +2,8 @@
  * The common dialogs. CreateDialog opens a window for a dialog ID: its text is the ID's entry in
  * the localization table (the ID itself when the table has none), formatted with the given texts,
  * and it has a button for each event up to the last one given (at least one). The loading dialog
- * shows a progress bar over everything. Dialogs stack; the latest one is in front.
+ * shows a progress bar over everything; the dialog opened just before it, in the same frame, is
+ * its message and closes with it. Dialogs stack; the latest one is in front.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -35,6 +36,12 @@ public class DialogSystem : Singleton<DialogSystem>
     List<DialogController> _DialogList = new List<DialogController>();
 
     int _DefaultSortOrder;
+
+    /// <summary>
+    /// The loading dialog's message window, and the frame in which the latest window was opened.
+    /// </summary>
+    DialogController _LoadingMessage;
+    int _LastOpenFrame = -1;
 
     void Awake()
     {
@@ -91,6 +98,7 @@ public class DialogSystem : Singleton<DialogSystem>
         var controller = obj.AddComponent<DialogController>();
         controller.Setup(dialogID, message, iconID, buttonCount, events);
         _DialogList.Add(controller);
+        _LastOpenFrame = Time.frameCount;
     }
 
     static string Text(string dialogID)
@@ -119,12 +127,18 @@ public class DialogSystem : Singleton<DialogSystem>
     public void OpenLoadingDialog(bool isProgress = true)
     {
         SetProgress(0f);
+        _LoadingMessage = _LastOpenFrame == Time.frameCount ? GetLatestDialogController() : null;
         GetDeepChildObject("LoadingDialog").SetActive(true);
         GetDeepChildObject("LoadingDialog/Progress").SetActive(isProgress);
     }
 
     public void CloseLoadingDialog()
     {
+        if (_LoadingMessage != null)
+        {
+            _LoadingMessage.Close();
+        }
+        _LoadingMessage = null;
         GetDeepChildObject("LoadingDialog").SetActive(false);
     }
 

@@ -84,8 +84,8 @@ namespace Start
             int cut = pathAndMethod.LastIndexOf(' ');
             string path = cut < 0 ? pathAndMethod : pathAndMethod.Substring(0, cut).Trim();
             string method = cut < 0 ? string.Empty : pathAndMethod.Substring(cut + 1);
-            var target = Host.Find(path);
-            if (target == null) { _Out.WriteLine("send: no active object at " + path); return false; }
+            var target = Host.Find(path, true);
+            if (target == null) { _Out.WriteLine("send: no object at " + path); return false; }
             bool any = false;
             foreach (var mb in target.GetComponents<MonoBehaviour>())
             {

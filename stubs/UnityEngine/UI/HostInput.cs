@@ -48,7 +48,8 @@ namespace UnityEngine
             if (press != null && target.activeInHierarchy && Reaches(target) && press == ExecuteEvents.GetEventHandler<IPointerClickHandler>(target))
                 ExecuteEvents.Execute(press, data, ExecuteEvents.pointerClickHandler);
             Step();
-            return press != null;
+            // The pressed handler counts even when the click destroyed it (a dialog's button).
+            return !ReferenceEquals(press, null);
         }
 
         /// <summary>
