@@ -118,6 +118,8 @@ namespace Start
             {
                 root.tag = Tag.COMMON;
                 root.AddComponent<SceneMan>();
+                // Rolls back a cloud restore that stopped midway, before the save data is read.
+                root.AddComponent<Preference.SaveDataValidityChecker>();
                 root.AddComponent<SingletonCreater>();
                 SetField(root.AddComponent<MainSystemCreater>(), "_MainSystemObject", Resources.Load<GameObject>(MainSystemPrefab));
                 root.AddComponent<PauseManager>();
