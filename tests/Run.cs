@@ -19,6 +19,10 @@ namespace Tests
             SavePath = savePath ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
             // The device's files folder is looked up once per process; each run has its own.
             typeof(Preference.FastPrefs).GetField("_AndroidSavePath", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, string.Empty);
+            // The Google sign-in bridge keeps the previous run's Java objects; each run signs in afresh.
+            NativePlugin.NativeGooglePlay.GameHelperClass = null;
+            NativePlugin.NativeGooglePlay.GameHelper = null;
+            NativePlugin.NativeGooglePlay.GoogleApiClient = null;
             Game = new Start.Game(SavePath, Log);
         }
 
