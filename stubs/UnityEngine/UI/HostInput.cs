@@ -48,8 +48,7 @@ namespace UnityEngine
             if (press != null && target.activeInHierarchy && Reaches(target) && press == ExecuteEvents.GetEventHandler<IPointerClickHandler>(target))
                 ExecuteEvents.Execute(press, data, ExecuteEvents.pointerClickHandler);
             Step();
-            // The pressed handler counts even when the click destroyed it (a dialog's button).
-            return !ReferenceEquals(press, null);
+            return press != null;
         }
 
         /// <summary>
