@@ -19,6 +19,9 @@ namespace Start
         /// <summary>The title options' button panel for Android.</summary>
         public const string TitleOptionButtonsPrefab = "Prefabs/UI/Title/OptionButtons_Android";
 
+        /// <summary>The build index of the dream's debug menu (DreamTestMenu).</summary>
+        public const int DreamTestMenuScene = 14;
+
         public static void Register()
         {
             RegisterScenes();
@@ -96,6 +99,14 @@ namespace Start
                 root.AddComponent<DreamCtrl>();
             });
 
+            // DreamTestMenu's scene is not in SceneDefine: it follows the debug menus 9 to 13. The
+            // scene holds the Common prefab, which the menu doesn't make itself.
+            Host.RegisterScene(DreamTestMenuScene, "DreamTestMenu", () =>
+            {
+                Object.Instantiate(Resources.Load<GameObject>("Prefabs/Common")).name = "Common";
+                Host.Placeholder("DreamTestMenu").AddComponent<DreamTestMenu>();
+            });
+
             Host.RegisterScene(SceneDefine.AdventureMenu, "AdventureMenu", () =>
             {
                 Host.Placeholder("AdventureMenu").AddComponent<AdventureMenu>();
@@ -104,6 +115,8 @@ namespace Start
             Host.RegisterScene(SceneDefine.NewVisitMenu, "NewVisitMenu", () =>
             {
                 Host.Placeholder("NewVisitMenu").AddComponent<NewVisitMenu>();
+                // The visit's touch test: tap, hold and swipe as InputManager tells them.
+                Host.Placeholder("TouchTest").AddComponent<TouchTest>();
             });
 
             Host.RegisterScene(SceneDefine.MonitoringTestMenu, "MonitoringTestMenu", () =>
@@ -122,7 +135,11 @@ namespace Start
                 SetField(root.AddComponent<MainSystemCreater>(), "_MainSystemObject", Resources.Load<GameObject>(MainSystemPrefab));
                 root.AddComponent<PauseManager>();
                 root.AddComponent<FadeManager>();
+                // The fade's Inspector test commands (send Common BlackOut, ...).
+                root.AddComponent<FadeTest>();
                 root.AddComponent<ColorMan>();
+                // A development build's FPS box, over every scene, with its flag ticked.
+                root.AddComponent<Develop>().IsShowFps = true;
                 root.AddComponent<AudioClipPool>();
                 var sound = root.AddComponent<SoundMan>();
                 var mixer = new AudioMixer();

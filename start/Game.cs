@@ -49,6 +49,8 @@ namespace Start
                 case "frames": Frames(int.Parse(rest)); break;
                 case "screen": _Out.Write(Screen()); break;
                 case "tap": Tap(rest); break;
+                case "hold": Hold(rest); break;
+                case "drag": Drag(rest); break;
                 case "gui": Gui(rest); break;
                 case "key": Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); Host.Step(); break;
                 case "send": Send(rest); break;
@@ -76,6 +78,26 @@ namespace Start
             bool handled = Host.Tap(target);
             if (!handled) _Out.WriteLine("tap: nothing at " + path + " handles a tap");
             return handled;
+        }
+
+        /// <summary>`hold PATH N`: presses the pointer on the object for N frames, then releases it.</summary>
+        public bool Hold(string pathAndFrames)
+        {
+            int cut = pathAndFrames.LastIndexOf(' ');
+            var target = Host.Find(pathAndFrames.Substring(0, cut).Trim());
+            if (target == null) { _Out.WriteLine("hold: no active object at " + pathAndFrames); return false; }
+            return Host.Tap(target, int.Parse(pathAndFrames.Substring(cut + 1)));
+        }
+
+        /// <summary>`drag PATH DX DY`: presses the pointer on the object, moves it by (DX, DY) over a few frames and releases it.</summary>
+        public bool Drag(string pathAndDelta)
+        {
+            var parts = pathAndDelta.Split(' ');
+            int n = parts.Length;
+            var target = Host.Find(string.Join(" ", parts, 0, n - 2));
+            if (target == null) { _Out.WriteLine("drag: no active object at " + pathAndDelta); return false; }
+            Host.Drag(target, new Vector2(float.Parse(parts[n - 2]), float.Parse(parts[n - 1])));
+            return true;
         }
 
         /// <summary>What a button wired in the Inspector does: a public method with no arguments on the object's behaviours.</summary>
@@ -119,6 +141,7 @@ namespace Start
                 {
                     case Text t: w.Write(" [Text \"" + t.text.Replace("\n", "\\n") + "\"]"); break;
                     case Image i when i.sprite != null: w.Write(" [Image " + i.sprite.name + "]"); break;
+                    case RawImage r when r.color.a > 0f: w.Write(" [RawImage " + r.color + "]"); break;
                     case Button b: w.Write(b.interactable ? " [Button]" : " [Button disabled]"); break;
                     case Toggle t: w.Write(" [Toggle " + (t.isOn ? "on" : "off") + (t.interactable ? "" : " disabled") + "]"); break;
                 }

@@ -86,7 +86,7 @@ namespace UnityEngine
             Input.Touches.Clear();
             Input.Touches.Add(new Touch { fingerId = 0, position = position, deltaPosition = position - (Vector2)old, phase = phase, tapCount = 1 });
             if (phase == TouchPhase.Began) { Input.Mouse[0] = true; Input.MouseDown[0] = true; }
-            else if (phase == TouchPhase.Ended) { Input.MouseUp[0] = true; }
+            else if (phase == TouchPhase.Ended) { Input.MouseUp[0] = true; Input.Mouse[0] = false; }
             else Input.Mouse[0] = true;
         }
 

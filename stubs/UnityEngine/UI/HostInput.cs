@@ -30,19 +30,19 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Presses the pointer on the object and runs a frame, then releases it and runs another:
-        /// pointer-down goes to the first handler from the object up, pointer-up to the pressed
-        /// object, and pointer-click too when the object is still reached and that is its click
-        /// handler. False when no handler ran.
+        /// Presses the pointer on the object and runs a frame (or <paramref name="frames"/>, a
+        /// hold), then releases it and runs another: pointer-down goes to the first handler from
+        /// the object up, pointer-up to the pressed object, and pointer-click too when the object
+        /// is still reached and that is its click handler. False when no handler ran.
         /// </summary>
-        public static bool Tap(GameObject target)
+        public static bool Tap(GameObject target, int frames = 1)
         {
             if (target == null || !target.activeInHierarchy || !Reaches(target)) return false;
             Vector2 pos = target.transform.position;
             Pointer(pos, TouchPhase.Began);
             var data = new PointerEventData(null) { position = pos };
             var press = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
-            Step();
+            for (int i = 0; i < frames; i++) Step();
             Pointer(pos, TouchPhase.Ended);
             ExecuteEvents.Execute(press, data, ExecuteEvents.pointerUpHandler);
             if (press != null && target.activeInHierarchy && Reaches(target) && press == ExecuteEvents.GetEventHandler<IPointerClickHandler>(target))
