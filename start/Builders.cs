@@ -133,6 +133,8 @@ namespace Start
             Host.RegisterScene(SceneDefine.NewVisitMenu, "NewVisitMenu", () =>
             {
                 Host.Placeholder("NewVisitMenu").AddComponent<NewVisitMenu>();
+                // The visit's touch test: tap, hold and swipe as InputManager tells them.
+                Host.Placeholder("TouchTest").AddComponent<TouchTest>();
             });
 
             Host.RegisterScene(SceneDefine.MonitoringTestMenu, "MonitoringTestMenu", () =>
@@ -153,7 +155,11 @@ namespace Start
                 SetField(root.AddComponent<MainSystemCreater>(), "_MainSystemObject", Resources.Load<GameObject>(MainSystemPrefab));
                 root.AddComponent<PauseManager>();
                 root.AddComponent<FadeManager>();
+                // The fade's Inspector test commands (send Common BlackOut, ...).
+                root.AddComponent<FadeTest>();
                 root.AddComponent<ColorMan>();
+                // A development build's FPS box, over every scene, with its flag ticked.
+                root.AddComponent<Develop>().IsShowFps = true;
                 root.AddComponent<AudioClipPool>();
                 var sound = root.AddComponent<SoundMan>();
                 var mixer = new AudioMixer();
