@@ -5,14 +5,15 @@
  * the Monitoring root: from then on its parts find this scene controller above them, get its
  * focus and time-change events, and go with the main scene. It gives the room's parts the scene
  * controller (whose IsFocus they follow), the monitor player, the type of the reply now being
- * received and a log with the caller's name.
+ * received and a log with the caller's name. While it has focus, the corner Home button returns to
+ * the main menu (SceneMan's Monitoring-to-MainMenu swap).
  */
 using UnityEngine;
 
 /// <summary>
 /// 監視ルームのシステム
 /// </summary>
-public class MonitoringSystem : Singleton<MonitoringSystem>
+public class MonitoringSystem : Singleton<MonitoringSystem>, ISceneEventHandler
 {
 	private static readonly string LogHeader = "[Monitoring]".Cyan();
 
@@ -49,6 +50,18 @@ public class MonitoringSystem : Singleton<MonitoringSystem>
 			room.transform.SetParent(transform, false);
 			room.gameObject.SetActive(true);
 		}
+	}
+
+	/// <summary>
+	/// ピントが当たったら、ホームボタンでメインメニューに戻る
+	/// </summary>
+	public void SceneStart()
+	{
+		Singleton<CornerButton>.Ins.SetAction(null, null, null, () => SceneMan.Change(SceneMan.Scene.MainMenu));
+	}
+
+	public void SceneEnd()
+	{
 	}
 
 	/// <summary>

@@ -62,10 +62,15 @@ namespace Start
                 Child(root, "MainMenuSystem").AddComponent<MainMenuSystem>();
                 Child(root, "StillController").AddComponent<StillController>();
 
-                var monitoring = SceneRoot(SceneMan.Scene.Monitoring);
-                monitoring.AddComponent<MonitoringSystem>();
-                monitoring.AddComponent<MonitoringExcelData>();
+                MonitoringRoot();
             });
+
+            // The room model, loaded before the main scene; RoomObject keeps it across that load.
+            Host.RegisterScene(SceneDefine.LoadMonitoringHaruto, "LoadMonitoringHaruto", () => MonitoringRoom(null));
+            Host.RegisterScene(SceneDefine.LoadMonitoringAoi, "LoadMonitoringAoi", () => MonitoringRoom(null));
+            // The room's test scenes: the Monitoring root with the room already under it.
+            Host.RegisterScene(SceneDefine.MonitoringTest_Aoi, "MonitoringTest_Aoi", () => MonitoringRoom(MonitoringRoot()));
+            Host.RegisterScene(SceneDefine.MonitoringTest_Haruto, "MonitoringTest_Haruto", () => MonitoringRoom(MonitoringRoot()));
 
             Host.RegisterScene(SceneDefine.Adventure, "Adventure", () =>
             {
@@ -228,6 +233,73 @@ namespace Start
                     Child(root, "BodyTexBlend").AddComponent<TextureBlendController>();
                 });
             }
+        }
+
+        /// <summary>The Monitoring scene's root, which takes the room model in.</summary>
+        static GameObject MonitoringRoot()
+        {
+            var monitoring = SceneRoot(SceneMan.Scene.Monitoring);
+            monitoring.AddComponent<MonitoringSystem>();
+            monitoring.AddComponent<MonitoringExcelData>();
+            return monitoring;
+        }
+
+        /// <summary>
+        /// The monitoring room model: RoomObject first (it hides the room until it is taken in), its
+        /// lights for the three times of day, the placed items named after their table rows, the
+        /// cheer and door props, the player with its joints and event receivers, and the cameras.
+        /// </summary>
+        static void MonitoringRoom(GameObject parent)
+        {
+            var room = Host.Placeholder("MonitoringRoom");
+            if (parent != null) room.transform.SetParent(parent.transform, false);
+            room.AddComponent<RoomObject>();
+            room.AddComponent<ItemMotionInfo>();
+            room.AddComponent<LightController>();
+            RoomLight(room, "SunLight", true, 1.0f, true, 1.2f, false, 0f);
+            RoomLight(room, "RoomLight", false, 0f, false, 0f, true, 0.6f);
+            foreach (var name in new[] { "gds_0405_1", "gds_0306_1", "Cheer", "Door" })
+            {
+                var prop = Child(room, name);
+                prop.AddComponent<Animator>();
+                Child(prop, "null/_j00");
+            }
+            Child(room, "gds_0405_1").AddComponent<InstallationItem>();
+            Child(room, "gds_0306_1").AddComponent<InstallationItem>();
+            Child(room, "Cheer").AddComponent<CheerController>();
+            Child(room, "Door").AddComponent<DoorController>();
+
+            var player = Child(room, "PL");
+            player.AddComponent<Animator>();
+            player.AddComponent<AnimatorGroup>();
+            // Joints are plain: EquipmentMan asks a joint for the item before making it.
+            var joints = Child(player, "hm001/null");
+            Plain(joints, "_j010");
+            Plain(joints, "_j007");
+            player.AddComponent<ModelJointData>();
+            player.AddComponent<MonitorPlayerController>();
+            player.AddComponent<EquipmentMan>();
+            var body = Child(player, "body");
+            body.AddComponent<EquipEventReceiver>();
+            SetField(body.AddComponent<EventSeReceiver>(), "isMonitoring", true);
+
+            var eventCamera = Child(room, "EventCamera");
+            Child(eventCamera, "EventCamera").AddComponent<Camera>().enabled = false;
+            eventCamera.AddComponent<EventCamera>();
+            var main = Child(room, "MainCamera");
+            main.AddComponent<Camera>();
+            main.AddComponent<CameraChanger>();
+        }
+
+        /// <summary>A room light with its morning, daytime and night settings (on or off, intensity).</summary>
+        static void RoomLight(GameObject room, string name, bool morning, float morningIntensity, bool daytime, float daytimeIntensity, bool night, float nightIntensity)
+        {
+            var go = Child(room, name);
+            go.AddComponent<Light>();
+            var data = go.AddComponent<LightData>();
+            data.Morning = new LightData.LightSetting { Enable = morning, Intensity = morningIntensity, Range = 10f, Color = Color.white };
+            data.Daytime = new LightData.LightSetting { Enable = daytime, Intensity = daytimeIntensity, Range = 10f, Color = Color.white };
+            data.Night = new LightData.LightSetting { Enable = night, Intensity = nightIntensity, Range = 10f, Color = Color.white };
         }
 
         /// <summary>A scene's root, named after its SceneMan.Scene value, with its SceneController.</summary>

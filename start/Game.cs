@@ -78,25 +78,41 @@ namespace Start
             return handled;
         }
 
-        /// <summary>What a button wired in the Inspector does: a public method with no arguments on the object's behaviours.</summary>
+        /// <summary>
+        /// What a button wired in the Inspector does: a public method on the object's behaviours, with no
+        /// argument, or with the one after it (PATH METHOD ARG) as a wired call or an animation event passes it.
+        /// </summary>
         public bool Send(string pathAndMethod)
         {
             int cut = pathAndMethod.LastIndexOf(' ');
             string path = cut < 0 ? pathAndMethod : pathAndMethod.Substring(0, cut).Trim();
             string method = cut < 0 ? string.Empty : pathAndMethod.Substring(cut + 1);
+            string arg = null;
+            int argCut = path.LastIndexOf(' ');
+            if (Host.Find(path) == null && argCut > 0 && Host.Find(path.Substring(0, argCut)) != null)
+            {
+                arg = method;
+                method = path.Substring(argCut + 1);
+                path = path.Substring(0, argCut);
+            }
             var target = Host.Find(path);
             if (target == null) { _Out.WriteLine("send: no active object at " + path); return false; }
             bool any = false;
             foreach (var mb in target.GetComponents<MonoBehaviour>())
             {
-                var m = mb.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
+                var m = mb.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
                 if (m == null) continue;
                 any = true;
-                try { m.Invoke(mb, null); }
+                try { m.Invoke(mb, arg == null ? null : new[] { Argument(arg, m.GetParameters()[0].ParameterType) }); }
                 catch (TargetInvocationException e) { UnityEngine.Debug.LogException(e.InnerException); }
             }
-            if (!any) _Out.WriteLine("send: no public " + method + "() on " + path);
+            if (!any) _Out.WriteLine("send: no public " + method + "(" + arg + ") on " + path);
             return any;
+        }
+
+        static object Argument(string text, Type type)
+        {
+            return type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>The active objects as an indented tree, with what each shows.</summary>
@@ -121,6 +137,8 @@ namespace Start
                     case Image i when i.sprite != null: w.Write(" [Image " + i.sprite.name + "]"); break;
                     case Button b: w.Write(b.interactable ? " [Button]" : " [Button disabled]"); break;
                     case Toggle t: w.Write(" [Toggle " + (t.isOn ? "on" : "off") + (t.interactable ? "" : " disabled") + "]"); break;
+                    case Light l: w.Write(l.enabled ? " [Light on " + l.intensity + "]" : " [Light off]"); break;
+                    case Camera cam: w.Write(cam.enabled ? " [Camera on " + cam.fieldOfView + "]" : " [Camera off]"); break;
                 }
             }
             w.WriteLine();
