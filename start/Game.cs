@@ -84,23 +84,16 @@ namespace Start
         /// </summary>
         public bool Send(string pathAndMethod)
         {
+            string arg = SplitArgument(ref pathAndMethod);
             int cut = pathAndMethod.LastIndexOf(' ');
             string path = cut < 0 ? pathAndMethod : pathAndMethod.Substring(0, cut).Trim();
             string method = cut < 0 ? string.Empty : pathAndMethod.Substring(cut + 1);
-            string arg = null;
-            int argCut = path.LastIndexOf(' ');
-            if (Host.Find(path) == null && argCut > 0 && Host.Find(path.Substring(0, argCut)) != null)
-            {
-                arg = method;
-                method = path.Substring(argCut + 1);
-                path = path.Substring(0, argCut);
-            }
             var target = Host.Find(path);
             if (target == null) { _Out.WriteLine("send: no active object at " + path); return false; }
             bool any = false;
             foreach (var mb in target.GetComponents<MonoBehaviour>())
             {
-                var m = mb.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
+                var m = Method(mb, method, arg);
                 if (m == null) continue;
                 any = true;
                 try { m.Invoke(mb, arg == null ? null : new[] { Argument(arg, m.GetParameters()[0].ParameterType) }); }
@@ -110,6 +103,25 @@ namespace Start
             return any;
         }
 
+        /// <summary>Takes ARG off "PATH METHOD ARG" when PATH names an object with a public one-argument METHOD.</summary>
+        static string SplitArgument(ref string pathAndMethod)
+        {
+            int cut = pathAndMethod.LastIndexOf(' ');
+            string rest = cut < 0 ? string.Empty : pathAndMethod.Substring(0, cut).Trim();
+            int methodCut = rest.LastIndexOf(' ');
+            var target = methodCut < 0 ? null : Host.Find(rest.Substring(0, methodCut));
+            if (target == null || target.GetComponents<MonoBehaviour>().All(mb => Method(mb, rest.Substring(methodCut + 1), "") == null)) return null;
+            string arg = pathAndMethod.Substring(cut + 1);
+            pathAndMethod = rest;
+            return arg;
+        }
+
+        static MethodInfo Method(MonoBehaviour mb, string name, string arg)
+        {
+            return mb.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(m => m.Name == name && m.GetParameters().Length == (arg == null ? 0 : 1));
+        }
+
+        /// <summary>A number, text, true or false, or an enum's name, as the parameter takes it.</summary>
         static object Argument(string text, Type type)
         {
             return type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
