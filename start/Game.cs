@@ -78,12 +78,10 @@ namespace Start
             return handled;
         }
 
-        /// <summary>
-        /// What a button wired in the Inspector does: a public method on the object's behaviours, with no
-        /// argument, or with the one after it (PATH METHOD ARG) as a wired call or an animation event passes it.
-        /// </summary>
+        /// <summary>What a button wired in the Inspector does: a public method with no arguments on the object's behaviours.</summary>
         public bool Send(string pathAndMethod)
         {
+            // Or PATH METHOD ARG: the one argument that a wired call or an animation event passes.
             string arg = SplitArgument(ref pathAndMethod);
             int cut = pathAndMethod.LastIndexOf(' ');
             string path = cut < 0 ? pathAndMethod : pathAndMethod.Substring(0, cut).Trim();
