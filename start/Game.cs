@@ -103,6 +103,8 @@ namespace Start
         /// <summary>What a button wired in the Inspector does: a public method with no arguments on the object's behaviours.</summary>
         public bool Send(string pathAndMethod)
         {
+            // Or PATH METHOD ARG: the one argument that a wired call or an animation event passes.
+            string arg = SplitArgument(ref pathAndMethod);
             int cut = pathAndMethod.LastIndexOf(' ');
             string path = cut < 0 ? pathAndMethod : pathAndMethod.Substring(0, cut).Trim();
             string method = cut < 0 ? string.Empty : pathAndMethod.Substring(cut + 1);
@@ -111,14 +113,38 @@ namespace Start
             bool any = false;
             foreach (var mb in target.GetComponents<MonoBehaviour>())
             {
-                var m = mb.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
+                var m = Method(mb, method, arg);
                 if (m == null) continue;
                 any = true;
-                try { m.Invoke(mb, null); }
+                try { m.Invoke(mb, arg == null ? null : new[] { Argument(arg, m.GetParameters()[0].ParameterType) }); }
                 catch (TargetInvocationException e) { UnityEngine.Debug.LogException(e.InnerException); }
             }
-            if (!any) _Out.WriteLine("send: no public " + method + "() on " + path);
+            if (!any) _Out.WriteLine("send: no public " + method + "(" + arg + ") on " + path);
             return any;
+        }
+
+        /// <summary>Takes ARG off "PATH METHOD ARG" when PATH names an object with a public one-argument METHOD.</summary>
+        static string SplitArgument(ref string pathAndMethod)
+        {
+            int cut = pathAndMethod.LastIndexOf(' ');
+            string rest = cut < 0 ? string.Empty : pathAndMethod.Substring(0, cut).Trim();
+            int methodCut = rest.LastIndexOf(' ');
+            var target = methodCut < 0 ? null : Host.Find(rest.Substring(0, methodCut));
+            if (target == null || target.GetComponents<MonoBehaviour>().All(mb => Method(mb, rest.Substring(methodCut + 1), "") == null)) return null;
+            string arg = pathAndMethod.Substring(cut + 1);
+            pathAndMethod = rest;
+            return arg;
+        }
+
+        static MethodInfo Method(MonoBehaviour mb, string name, string arg)
+        {
+            return mb.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(m => m.Name == name && m.GetParameters().Length == (arg == null ? 0 : 1));
+        }
+
+        /// <summary>A number, text, true or false, or an enum's name, as the parameter takes it.</summary>
+        static object Argument(string text, Type type)
+        {
+            return type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>The active objects as an indented tree, with what each shows.</summary>
@@ -144,6 +170,8 @@ namespace Start
                     case RawImage r when r.color.a > 0f: w.Write(" [RawImage " + r.color + "]"); break;
                     case Button b: w.Write(b.interactable ? " [Button]" : " [Button disabled]"); break;
                     case Toggle t: w.Write(" [Toggle " + (t.isOn ? "on" : "off") + (t.interactable ? "" : " disabled") + "]"); break;
+                    case Light l: w.Write(l.enabled ? " [Light on " + l.intensity + "]" : " [Light off]"); break;
+                    case Camera cam: w.Write(cam.enabled ? " [Camera on " + cam.fieldOfView + "]" : " [Camera off]"); break;
                 }
             }
             w.WriteLine();
