@@ -121,6 +121,7 @@ namespace Start
                     case Image i when i.sprite != null: w.Write(" [Image " + i.sprite.name + "]"); break;
                     case Button b: w.Write(b.interactable ? " [Button]" : " [Button disabled]"); break;
                     case Toggle t: w.Write(" [Toggle " + (t.isOn ? "on" : "off") + (t.interactable ? "" : " disabled") + "]"); break;
+                    case AudioSource a when Host.Sound(a) != null: w.Write(" [" + Host.Sound(a) + "]"); break;
                 }
             }
             w.WriteLine();

@@ -7,14 +7,17 @@ using System.Linq;
 
 namespace UnityEngine.Audio
 {
-    public class AudioMixerGroup : Object { }
+    public class AudioMixerGroup : Object
+    {
+        public AudioMixer audioMixer { get; internal set; }
+    }
 
     public class AudioMixer : Object
     {
         readonly Dictionary<string, float> _Parameters = new Dictionary<string, float>();
         readonly List<AudioMixerGroup> _Groups = new List<AudioMixerGroup>();
 
-        public AudioMixer() { _Groups.Add(new AudioMixerGroup { name = "Master" }); }
+        public AudioMixer() { _Groups.Add(new AudioMixerGroup { name = "Master", audioMixer = this }); }
 
         public bool SetFloat(string name, float value) { _Parameters[name] = value; return true; }
 
@@ -26,7 +29,7 @@ namespace UnityEngine.Audio
         {
             var found = _Groups.Where(g => Path(g).Contains(subPath)).ToArray();
             if (found.Length > 0 || string.IsNullOrEmpty(subPath)) return found;
-            var grown = new AudioMixerGroup { name = subPath.Split('/').Last() };
+            var grown = new AudioMixerGroup { name = subPath.Split('/').Last(), audioMixer = this };
             _Groups.Add(grown);
             return new[] { grown };
         }

@@ -36,6 +36,8 @@ namespace UnityEngine
         /// <summary>True while the clip or a one-shot plays (a delayed start counts); false when paused.</summary>
         public bool isPlaying { get { Sync(); return !_Paused && (_Playing || _OneShotsLeft.Count > 0); } }
 
+        internal bool Paused { get { return _Paused; } }
+
         /// <summary>The play position in seconds; set while stopped, the next Play starts there.</summary>
         public float time
         {
