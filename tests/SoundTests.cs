@@ -23,7 +23,7 @@ namespace Tests
         /// <summary>A visit started from the visit debug menu.</summary>
         static Run Visit()
         {
-            return new Run().Boot(SceneDefine.NewVisitMenu).Do("frames 30", "gui 面会開始", "frames 100");
+            return new Run().Boot(SceneDefine.NewVisitMenu).Do("frames 30", "gui 面会開始", "frames 200");
         }
 
         static int Count(Run run, string audio)
