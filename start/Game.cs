@@ -172,6 +172,7 @@ namespace Start
                     case Toggle t: w.Write(" [Toggle " + (t.isOn ? "on" : "off") + (t.interactable ? "" : " disabled") + "]"); break;
                     case Light l: w.Write(l.enabled ? " [Light on " + l.intensity + "]" : " [Light off]"); break;
                     case Camera cam: w.Write(cam.enabled ? " [Camera on " + cam.fieldOfView + "]" : " [Camera off]"); break;
+                    case AudioSource a when Host.Sound(a) != null: w.Write(" [" + Host.Sound(a) + "]"); break;
                 }
             }
             w.WriteLine();
