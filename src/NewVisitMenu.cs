@@ -1,7 +1,7 @@
 /*
  * Debug screen for visit scenes: Start reads two visit-ID lists from text assets, one per
- * character. OnGUI picks the character and one ID of its list; Change sends the selected ID to
- * VisitTableMan, then loads the scene at build index 5 behind a black fade.
+ * character. OnGUI picks the character and one ID of its list; Change loads the in-game data,
+ * sends the selected ID to VisitTableMan, then loads the scene at build index 5 behind a black fade.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -87,6 +87,16 @@ public class NewVisitMenu : MonoBehaviour
 
     IEnumerator Change()
     {
+        // The visit writes its flags and accumulations and ends on the main menu, so the in-game
+        // data is loaded first, as the other debug menus do.
+        SaveDataManager.I.LoadInGameData();
+        SaveDataManager.I.InitRate = 1.0f;
+        Singleton<InGameInitializer>.Ins.Initialize();
+        while (Singleton<InGameInitializer>.Ins.Rate != 1.0f)
+        {
+            yield return null;
+        }
+
         Singleton<VisitTableMan>.Ins.SetVisitDebug(VisitIDList[SelectCharaNo][SelectIdx]);
 
         // The one-frame wait sits between setting the debug ID and recording the scene history and

@@ -218,6 +218,14 @@ namespace Start
             {
                 Host.RegisterPrefab("Prefabs/Visit/" + model, root =>
                 {
+                    // The costume parts that CostumeChange shows and hides, under the node of the
+                    // model's character (V_hm0x1 Haruto, V_hm0x2 Aoi).
+                    string chara = CostumeChange._Chara[model[6] - '1'];
+                    foreach (var part in CostumeChange.Obj_Parts) Child(root, chara + "/" + part);
+                    // The forehead's touch collider, in front of the visit camera.
+                    var forehead = Plain(root, VisitController.DAC_ForeHead);
+                    forehead.AddComponent<SphereCollider>().radius = 0.2f;
+                    forehead.transform.localPosition = new Vector3(0f, 0f, 1f);
                     root.AddComponent<Animator>();
                     root.AddComponent<AnimatorGroup>();
                     root.AddComponent<ModelJointData>();

@@ -30,6 +30,18 @@ namespace UnityEngine
         }
 
         /// <summary>
+        /// Where the pointer meets the object: a world object with a collider (a touch target of a
+        /// 3D scene) where the first active camera shows it, any other object at its position.
+        /// </summary>
+        static Vector2 ScreenPoint(GameObject target)
+        {
+            var pos = target.transform.position;
+            var camera = target.GetComponent<Collider>() == null ? null
+                : Runtime.FindObjects(typeof(Camera), false).Cast<Camera>().FirstOrDefault(c => c.isActiveAndEnabled);
+            return camera == null ? (Vector2)pos : (Vector2)camera.WorldToScreenPoint(pos);
+        }
+
+        /// <summary>
         /// Presses the pointer on the object and runs a frame, then releases it and runs another:
         /// pointer-down goes to the first handler from the object up, pointer-up to the pressed
         /// object, and pointer-click too when the object is still reached and that is its click
@@ -38,7 +50,7 @@ namespace UnityEngine
         public static bool Tap(GameObject target)
         {
             if (target == null || !target.activeInHierarchy || !Reaches(target)) return false;
-            Vector2 pos = target.transform.position;
+            Vector2 pos = ScreenPoint(target);
             Pointer(pos, TouchPhase.Began);
             var data = new PointerEventData(null) { position = pos };
             var press = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
