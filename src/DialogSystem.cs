@@ -123,9 +123,13 @@ public class DialogSystem : Singleton<DialogSystem>
         GetDeepChildObject("LoadingDialog/Progress").SetActive(isProgress);
     }
 
+    /// <summary>
+    /// The waiting message (dia_3000) that callers open with the loading dialog closes with it.
+    /// </summary>
     public void CloseLoadingDialog()
     {
         GetDeepChildObject("LoadingDialog").SetActive(false);
+        _DialogList.FindAll(d => d != null && d.DialogID == "dia_3000").ForEach(d => d.Close());
     }
 
     public void SetProgress(float rate)
