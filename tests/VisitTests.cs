@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -74,7 +73,7 @@ namespace Tests
             Assert.Contains("Button0 [Button disabled]", run.Screen);
 
             Choose(run, 2).Do(TextWindow, "frames 90");
-            Assert.DoesNotContain("Choice/Button", run.Screen);
+            Assert.DoesNotContain("星の話", run.Screen);
             Assert.Contains("あとで電話するね。", run.Screen);
         }
 
@@ -138,29 +137,46 @@ namespace Tests
             return run;
         }
 
+        /// <summary>
+        /// The scenario's visit of <paramref name="scenarioID"/>, each of its lines tapped, played to
+        /// its episode's trailer and on past the trailer's end button.
+        /// </summary>
+        static Run ThroughTrailer(string scenarioID, int lines, string trailer)
+        {
+            var run = Scenario(null, scenarioID);
+            Singleton<ScenarioMan>.Ins.CheckRunningTerm(false, true);
+            SceneMan.Change(SceneMan.Scene.MainMenu);
+            run.Do("frames 100");
+            for (int i = 0; i < lines; i++) run.Do(TextWindow, "frames 60");
+            run.Do("frames 60", "tap " + trailer + "Button00", "frames 10");
+            // The trailer's animation makes its end button pressable; the stand-in Animator plays no
+            // clips, so the test does that part.
+            GameObject.Find(trailer + "Button01").GetComponent<UnityEngine.UI.Button>().interactable = true;
+            return run.Do("tap " + trailer + "Button01", "frames 60");
+        }
+
         [Fact]
         public void TheEpisodesLastVisitIsRecordedAndEndsInTheTrailerAndTheNextEpisodesOfferBeforeTheHomeScreen()
         {
-            var run = Scenario(null, "ev1_0101");
-            Singleton<ScenarioMan>.Ins.CheckRunningTerm(false, true);
-            SceneMan.Change(SceneMan.Scene.MainMenu);
-            run.Do("frames 100", TextWindow, "frames 60", TextWindow, "frames 120");
+            var run = ThroughTrailer("ev1_0101", 2, "Visitation/SNSandNextEP/NextEpisodeUI/EpNext01(Clone)/");
             Assert.Contains("面会[menkai1_ID_0104]を開始", run.Log.ToString());
-            Assert.Contains("EpNext01(Clone)", run.Screen);
-
-            // The trailer's animation makes its end button pressable; the stand-in Animator plays no
-            // clips, so the test does that part.
-            const string Trailer = "Visitation/SNSandNextEP/NextEpisodeUI/EpNext01(Clone)/";
-            run.Do("tap " + Trailer + "Button00", "frames 10");
-            GameObject.Find(Trailer + "Button01").GetComponent<UnityEngine.UI.Button>().interactable = true;
-            run.Do("tap " + Trailer + "Button01", "frames 60");
             Assert.Contains("Dialog_dia_1604", run.Screen);
             run.Do("tap " + Dialog + "dia_1604/Button1", "frames 10", "key Escape", "frames 60");
             Assert.StartsWith("MainMenu", run.Screen);
 
-            var saved = Scenario(run.SavePath, null);
+            Scenario(run.SavePath, null);
             Assert.Equal(VisitTableMan.VisitState.Completed, Singleton<VisitTableMan>.Ins.VisitFlags["menkai1_ID_0104"]);
             Assert.True(SaveDataManager.I.GetSaveData<Save.GalleryData>().GetCharacterInfo().VisitFlag["menkai1_ID_0104"]);
+        }
+
+        [Fact]
+        public void TheProloguesEndGivesItsFreePhoneEventAndGoesOnToTheFreeNextEpisode()
+        {
+            var run = ThroughTrailer("ev1_0002", 3, "Visitation/SNSandNextEP/NextEpisodeUI/EpNext00(Clone)/");
+            Assert.Contains("Dialog_dia_1602", run.Screen);
+            Assert.True(SaveDataManager.I.GetSaveData<Save.GalleryData>().GetCharacterInfo().TelephoneFlag["tel1_001"]);
+            run.Do("tap " + Dialog + "dia_1602/Button0", "frames 60");
+            Assert.StartsWith("MainMenu", run.Screen);
         }
 
         [Fact]
