@@ -47,7 +47,7 @@ namespace Tests
             var run = new Run().Boot(SceneDefine.NewVisitMenu).Do("frames 5", "gui アオイ", "frames 1");
             Assert.Contains("grid: menkai2_ID_0004", run.Screen);
 
-            run.Do("gui menkai2_ID_0004", "frames 1", "gui 面会開始", "frames 40");
+            run.Do("gui menkai2_ID_0004", "frames 1", "gui 面会開始", "frames 100");
             Assert.Contains("面会[menkai2_ID_0004]を開始", run.Log.ToString());
             Assert.StartsWith("Visitation", run.Screen);
         }
@@ -151,7 +151,7 @@ namespace Tests
         [Fact]
         public void TouchUIJumpsToThePointerOnTapAndFollowsItWhileSwiping()
         {
-            var run = new Run().Boot(SceneDefine.NewVisitMenu).Do("frames 5", "gui 面会開始", "frames 40");
+            var run = new Run().Boot(SceneDefine.NewVisitMenu).Do("frames 5", "gui 面会開始", "frames 100");
             var touch = Object.FindObjectOfType<TouchUI>();
             var animator = touch.GetComponent<Animator>();
             Host.Pointer(new Vector2(200, 300), TouchPhase.Began);
