@@ -2,7 +2,8 @@
  * The common dialogs. CreateDialog opens a window for a dialog ID: its text is the ID's entry in
  * the localization table (the ID itself when the table has none), formatted with the given texts,
  * and it has a button for each event up to the last one given (at least one). The loading dialog
- * shows a progress bar over everything. Dialogs stack; the latest one is in front.
+ * shows a progress bar over everything, with the message dialog opened just before it, and closes
+ * that message with it. Dialogs stack; the latest one is in front.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -33,6 +34,13 @@ public class DialogSystem : Singleton<DialogSystem>
     }
 
     List<DialogController> _DialogList = new List<DialogController>();
+
+    /// <summary>
+    /// The message dialog opened in the same frame as the loading dialog (dia_3000 and the like):
+    /// it shows the loading dialog's message and closes with it.
+    /// </summary>
+    DialogController _LoadingMessage;
+    int _LastCreatedFrame = -1;
 
     int _DefaultSortOrder;
 
@@ -91,6 +99,7 @@ public class DialogSystem : Singleton<DialogSystem>
         var controller = obj.AddComponent<DialogController>();
         controller.Setup(dialogID, message, iconID, buttonCount, events);
         _DialogList.Add(controller);
+        _LastCreatedFrame = Time.frameCount;
     }
 
     static string Text(string dialogID)
@@ -119,6 +128,7 @@ public class DialogSystem : Singleton<DialogSystem>
     public void OpenLoadingDialog(bool isProgress = true)
     {
         SetProgress(0f);
+        _LoadingMessage = _LastCreatedFrame == Time.frameCount ? GetLatestDialogController() : null;
         GetDeepChildObject("LoadingDialog").SetActive(true);
         GetDeepChildObject("LoadingDialog/Progress").SetActive(isProgress);
     }
@@ -126,6 +136,11 @@ public class DialogSystem : Singleton<DialogSystem>
     public void CloseLoadingDialog()
     {
         GetDeepChildObject("LoadingDialog").SetActive(false);
+        if (_LoadingMessage != null)
+        {
+            _LoadingMessage.Close();
+        }
+        _LoadingMessage = null;
     }
 
     public void SetProgress(float rate)

@@ -271,7 +271,9 @@ public class ShopItemMan : InitSingleton<ShopItemMan>
 	public void CheckAndSetHave()
 	{
 		var save = SaveDataManager.I.GetSaveData<Save.InPurchaseData>();
-		var currentScenario = ToInt(SaveDataManager.I.GetSaveData<Save.Scenario>().ScenarioID);
+		// The saved scenario of the current character, which the title (before the in-game records
+		// are loaded) can read too.
+		var currentScenario = ToInt(SaveDataManager.I.GetSaveData<Save.SystemData>().ScenarioData().ScenarioID);
 		var info = SaveDataManager.I.GetSaveData<Save.GalleryData>().GetCharacterInfo();
 		bool isChange = false;
 		foreach (var data in CharaDataList)

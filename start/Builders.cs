@@ -44,10 +44,21 @@ namespace Start
                 var root = SceneRoot(SceneMan.Scene.Title);
                 var canvas = Child(root, "Canvas");
                 canvas.AddComponent<Canvas>();
-                // The animators' default states, which their controllers would give.
+                // The animators' default states, which their controllers would give; the fade's
+                // controller goes back to its default state when a fade has played.
                 Child(canvas, "Fade").AddComponent<Animator>().Play("FadeDefault");
+                Child(canvas, "Fade").AddComponent<BackToState>().State = "FadeDefault";
                 Child(canvas, "TitleStart").AddComponent<Animator>().Play("TitleStartDefault");
-                Child(canvas, "CharaSelect");
+                // The character carousel's slide curves, from rate 0 to 1.
+                var scroll = Child(canvas, "CharaSelect").AddComponent<UITitleScroll>();
+                var slide = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+                SetField(scroll, "_ArrowAnimCurve", slide);
+                SetField(scroll, "_AfterDragAnimCurve", slide);
+                // The profile panels wait hidden until openCharacterDetail shows them.
+                Child(canvas, "CharaDetailHaruto").SetActive(false);
+                Child(canvas, "CharaDetailAoi").SetActive(false);
+                // The policy pages' texts are filled before the options hide themselves.
+                Child(canvas, "Option").AddComponent<UITitleOptionPolicy>();
                 var option = Child(canvas, "Option").AddComponent<UITitleOption>();
                 SetField(option, "_ButtonsPrefabForAndroid", Resources.Load<GameObject>(TitleOptionButtonsPrefab));
                 SetField(option, "_SettingPrefab", Resources.Load<GameObject>("Prefabs/UI/SettingsUI_Multi"));
@@ -178,7 +189,20 @@ namespace Start
                 root.AddComponent<DialogSystem>();
             });
             Host.RegisterPrefab("Prefabs/UI/Common/BackLog", root => root.AddComponent<BackLogManager>());
-            Host.RegisterPrefab("Prefabs/UI/Common/SelectItem", root => root.AddComponent<UIShopItemList>());
+            Host.RegisterPrefab("Prefabs/UI/Common/SelectItem", root =>
+            {
+                // The banner template's parts, which its Inspector references name; each text sits
+                // in its own box.
+                var banner = Child(root, "BannerList/Panel/Banner");
+                var parts = banner.AddComponent<UIShopItemBanner>();
+                foreach (var f in typeof(UIShopItemBanner).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+                {
+                    if (!f.IsDefined(typeof(SerializeField), false)) continue;
+                    var part = Child(banner, f.Name.TrimStart('_') + (f.FieldType == typeof(Text) ? "/Text" : ""));
+                    f.SetValue(parts, f.FieldType == typeof(GameObject) ? part : part.GetComponent(f.FieldType));
+                }
+                root.AddComponent<UIShopItemList>();
+            });
             Host.RegisterPrefab("Prefabs/UI/Common/OS_Footer_and_Header", root => root.AddComponent<UISabotStatusBar>());
             Host.RegisterPrefab("Prefabs/UI/Common/Btn_Corner", root => root.AddComponent<CornerButton>());
             Host.RegisterPrefab("Prefabs/UI/Common/AboutItem", root =>
@@ -227,6 +251,21 @@ namespace Start
                     Child(root, "FacialTexBlend").AddComponent<TextureBlendController>();
                     Child(root, "BodyTexBlend").AddComponent<TextureBlendController>();
                 });
+            }
+        }
+
+        /// <summary>
+        /// An animator controller's transition back to <see cref="State"/> once another state has
+        /// played to its end (the controllers are not written).
+        /// </summary>
+        class BackToState : MonoBehaviour
+        {
+            public string State;
+
+            void Update()
+            {
+                var animator = GetComponent<Animator>();
+                if (!animator.IsName(State) && animator.IsEndState()) animator.Play(State);
             }
         }
 

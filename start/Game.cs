@@ -84,8 +84,9 @@ namespace Start
             int cut = pathAndMethod.LastIndexOf(' ');
             string path = cut < 0 ? pathAndMethod : pathAndMethod.Substring(0, cut).Trim();
             string method = cut < 0 ? string.Empty : pathAndMethod.Substring(cut + 1);
-            var target = Host.Find(path);
-            if (target == null) { _Out.WriteLine("send: no active object at " + path); return false; }
+            // A method wired in the Inspector is called on an inactive object too.
+            var target = Host.Find(path, true);
+            if (target == null) { _Out.WriteLine("send: no object at " + path); return false; }
             bool any = false;
             foreach (var mb in target.GetComponents<MonoBehaviour>())
             {
@@ -120,6 +121,7 @@ namespace Start
                     case Text t: w.Write(" [Text \"" + t.text.Replace("\n", "\\n") + "\"]"); break;
                     case Image i when i.sprite != null: w.Write(" [Image " + i.sprite.name + "]"); break;
                     case Button b: w.Write(b.interactable ? " [Button]" : " [Button disabled]"); break;
+                    case CanvasGroup g when g.alpha == 0f: w.Write(" [hidden]"); break;
                     case Toggle t: w.Write(" [Toggle " + (t.isOn ? "on" : "off") + (t.interactable ? "" : " disabled") + "]"); break;
                 }
             }

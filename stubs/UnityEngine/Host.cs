@@ -44,16 +44,19 @@ namespace UnityEngine
 
         public static IEnumerable<string> SceneNames { get { return Runtime.Loaded.Select(s => s.Name); } }
 
-        /// <summary>The active object at a slash-separated path from a scene root (no placeholder growth).</summary>
-        public static GameObject Find(string path)
+        /// <summary>
+        /// The active object (or any, with <paramref name="includeInactive"/>) at a slash-separated
+        /// path from a scene root (no placeholder growth).
+        /// </summary>
+        public static GameObject Find(string path, bool includeInactive = false)
         {
             var parts = path.Trim('/').Split('/');
             foreach (var r in Roots)
             {
-                if (r.name != parts[0] || !r.activeInHierarchy) continue;
+                if (r.name != parts[0] || !(includeInactive || r.activeInHierarchy)) continue;
                 var t = r._Transform;
                 for (int i = 1; i < parts.Length && t != null; i++)
-                    t = t._Children.FirstOrDefault(c => !c._Destroyed && c.gameObject.activeInHierarchy && c.gameObject.name == parts[i]);
+                    t = t._Children.FirstOrDefault(c => !c._Destroyed && (includeInactive || c.gameObject.activeInHierarchy) && c.gameObject.name == parts[i]);
                 if (t != null) return t.gameObject;
             }
             return null;
