@@ -188,7 +188,14 @@ namespace Start
                 root.AddComponent<GraphicRaycaster>();
                 root.AddComponent<DialogSystem>();
             });
-            Host.RegisterPrefab("Prefabs/UI/Common/BackLog", root => root.AddComponent<BackLogManager>());
+            Host.RegisterPrefab("Prefabs/UI/Common/BackLog", root =>
+            {
+                // Plain parts: the panel enables a CtcKeyText only where one is, so none may grow.
+                var area = Plain(root, "TextArea");
+                area.AddComponent<ScrollRect>();
+                Plain(area, "Text").AddComponent<Text>();
+                root.AddComponent<BackLogManager>();
+            });
             Host.RegisterPrefab("Prefabs/UI/Common/SelectItem", root =>
             {
                 // The banner template's parts, which its Inspector references name; each text sits

@@ -121,7 +121,9 @@ namespace Start
                     case Text t: w.Write(" [Text \"" + t.text.Replace("\n", "\\n") + "\"]"); break;
                     case Image i when i.sprite != null: w.Write(" [Image " + i.sprite.name + "]"); break;
                     case Button b: w.Write(b.interactable ? " [Button]" : " [Button disabled]"); break;
+                    case Slider s: w.Write(" [Slider " + s.value + "]"); break;
                     case CanvasGroup g when g.alpha == 0f: w.Write(" [hidden]"); break;
+                    case Animator a when Host.AnimatorState(a) != null: w.Write(" [Animator " + Host.AnimatorState(a) + "]"); break;
                     case Toggle t: w.Write(" [Toggle " + (t.isOn ? "on" : "off") + (t.interactable ? "" : " disabled") + "]"); break;
                 }
             }

@@ -67,12 +67,12 @@ namespace Tests
             run.Do("send Title/Canvas setSelectedCharacterAoi", "frames 60", "send Title/Canvas openCharacterDetail", "frames 30");
             Assert.Contains("ButtonR [Button] [hidden]", run.Screen);
             Assert.Contains("Character00 [hidden]", run.Screen);
-            Assert.Contains("CharaDetailAoi\n      Detail\n        Btn_Back [Button]\n        Name [Text \"Aoi\"]\n        CVName [Text \"CV: Aoi's voice\"]", run.Screen);
+            Assert.Contains("CharaDetailAoi [Animator CharaDetailIn]\n      Detail\n        Btn_Back [Button]\n        Name [Text \"Aoi\"]\n        CVName [Text \"CV: Aoi's voice\"]", run.Screen);
             Assert.DoesNotContain("CharaDetailHaruto", run.Screen);
             Assert.False(At<Button>("Title/Canvas/CharaSelect/UI/ButtonNewGame").enabled);
 
             run.Do("tap Title/Canvas/CharaDetailAoi/Detail/Btn_Back", "frames 30");
-            Assert.True(At<Animator>("Title/Canvas/CharaDetailAoi").IsName("CharaDetailOut"));
+            Assert.Contains("CharaDetailAoi [Animator CharaDetailOut]", run.Screen);
             Assert.True(At<Button>("Title/Canvas/CharaSelect/UI/ButtonNewGame").enabled);
         }
 

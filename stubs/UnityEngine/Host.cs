@@ -62,6 +62,9 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>The base layer's current state of an Animator, when it was played by name.</summary>
+        public static string AnimatorState(Animator animator) { return animator.StateName(0); }
+
         /// <summary>The labels and controls of a behaviour's last OnGUI pass.</summary>
         public static IList<string> GuiLines(MonoBehaviour mb) { return GUI.LastPass.TryGetValue(mb, out var l) ? l : (IList<string>)new string[0]; }
 

@@ -36,6 +36,7 @@ namespace UnityEngine
         class Layer
         {
             public string Name;
+            public string StateName;
             public int FullPathHash, ShortNameHash;
             public float Time;
             public float Transition;
@@ -130,6 +131,7 @@ namespace UnityEngine
             }
             l.FullPathHash = full;
             l.ShortNameHash = shortHash;
+            l.StateName = name == null ? null : name.Substring(name.LastIndexOf('.') + 1);
             l.Time = normalizedTime * StateLength;
             l.Transition = transition * StateLength;
         }
@@ -164,6 +166,9 @@ namespace UnityEngine
             var l = GetLayer(layerIndex);
             return new AnimatorStateInfo { _FullPathHash = l.FullPathHash, _ShortNameHash = l.ShortNameHash, _NormalizedTime = l.Time / StateLength };
         }
+
+        /// <summary>The short name of the layer's current state when it was played by name (for the host's screen).</summary>
+        internal string StateName(int layerIndex) { return GetLayer(layerIndex).StateName; }
 
         public bool IsInTransition(int layerIndex)
         {
