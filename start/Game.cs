@@ -169,6 +169,9 @@ namespace Start
                     case Image i when i.sprite != null: w.Write(" [Image " + i.sprite.name + "]"); break;
                     case RawImage r when r.color.a > 0f: w.Write(" [RawImage " + r.color + "]"); break;
                     case Button b: w.Write(b.interactable ? " [Button]" : " [Button disabled]"); break;
+                    case Slider s: w.Write(" [Slider " + s.value + "]"); break;
+                    case CanvasGroup g when g.alpha == 0f: w.Write(" [hidden]"); break;
+                    case Animator a when Host.AnimatorState(a) != null: w.Write(" [Animator " + Host.AnimatorState(a) + "]"); break;
                     case Toggle t: w.Write(" [Toggle " + (t.isOn ? "on" : "off") + (t.interactable ? "" : " disabled") + "]"); break;
                     case Light l: w.Write(l.enabled ? " [Light on " + l.intensity + "]" : " [Light off]"); break;
                     case Camera cam: w.Write(cam.enabled ? " [Camera on " + cam.fieldOfView + "]" : " [Camera off]"); break;
