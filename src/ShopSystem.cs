@@ -240,8 +240,8 @@ public class ShopSystem : BaseSystem
 		GameTimer failuerTimer = new GameTimer(10f, false);
 		System.Action begin = delegate
 		{
-			// Completion callback handed to the purchaser. It sends the machine to DialogAndroid
-			// instead of the chosen list.
+			// Called by the purchaser at once when the store is not connected. It sends the machine
+			// to DialogAndroid instead of the chosen list.
 			System.Action endEvent = delegate
 			{
 				this._StateMachine.SetState(ShopSystem.State.DialogAndroid, true, true);

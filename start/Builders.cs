@@ -220,7 +220,20 @@ namespace Start
                 root.AddComponent<DialogSystem>();
             });
             Host.RegisterPrefab("Prefabs/UI/Common/BackLog", root => root.AddComponent<BackLogManager>());
-            Host.RegisterPrefab("Prefabs/UI/Common/SelectItem", root => root.AddComponent<UIShopItemList>());
+            Host.RegisterPrefab("Prefabs/UI/Common/SelectItem", root =>
+            {
+                // The banner template's parts, which its Inspector references name; each text sits
+                // in its own box.
+                var banner = Child(root, "BannerList/Panel/Banner");
+                var parts = banner.AddComponent<UIShopItemBanner>();
+                foreach (var f in typeof(UIShopItemBanner).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+                {
+                    if (!f.IsDefined(typeof(SerializeField), false)) continue;
+                    var part = Child(banner, f.Name.TrimStart('_') + (f.FieldType == typeof(Text) ? "/Text" : ""));
+                    f.SetValue(parts, f.FieldType == typeof(GameObject) ? part : part.GetComponent(f.FieldType));
+                }
+                root.AddComponent<UIShopItemList>();
+            });
             Host.RegisterPrefab("Prefabs/UI/Common/OS_Footer_and_Header", root => root.AddComponent<UISabotStatusBar>());
             Host.RegisterPrefab("Prefabs/UI/Common/Btn_Corner", root => root.AddComponent<CornerButton>());
             Host.RegisterPrefab("Prefabs/UI/Common/AboutItem", root =>

@@ -42,7 +42,6 @@ namespace Purchase
 
 		private bool _IsTierDownloadEnd;
 		private bool _IsTierFailuer;
-		private Action _OnTierDownloadEnd;
 		private List<ProductData> _CurrentProductList = new List<ProductData>();
 
 		/// <summary>
@@ -89,19 +88,19 @@ namespace Purchase
 		}
 
 		/// <summary>
-		/// 商品情報(価格)を取得する。終わると IsTierDownloadEnd、失敗すると IsTireFailuer が立ち、
-		/// 成功時は endEvent を呼ぶ
+		/// 商品情報(価格)を取得する。終わると IsTierDownloadEnd、失敗すると IsTireFailuer が立つ。
+		/// ストアに接続できていなければ、その場で endEvent を呼ぶ(ショップの DialogAndroid)
 		/// </summary>
 		public void StartTierDownload(List<string> productIDs, Action endEvent = null)
 		{
 			_IsTierDownloadEnd = false;
 			_IsTierFailuer = false;
-			_OnTierDownloadEnd = endEvent;
 			_CurrentProductList.Clear();
 
 			if (!IsNetworkAndEndInitialized())
 			{
 				_IsTierFailuer = true;
+				if (endEvent != null) { endEvent(); }
 				return;
 			}
 
@@ -133,7 +132,6 @@ namespace Purchase
 			SaveDataManager.I.Save<Save.InPurchaseData>();
 
 			_IsTierDownloadEnd = true;
-			if (_OnTierDownloadEnd != null) { _OnTierDownloadEnd(); }
 		}
 
 		/// <summary>
@@ -203,7 +201,6 @@ namespace Purchase
 		{
 			_IsTierDownloadEnd = false;
 			_IsTierFailuer = false;
-			_OnTierDownloadEnd = null;
 
 			if (!IsNetworkAndEndInitialized())
 			{

@@ -54,7 +54,12 @@ namespace UnityEngine
                 if (r.name != parts[0] || !(inactive || r.activeInHierarchy)) continue;
                 var t = r._Transform;
                 for (int i = 1; i < parts.Length && t != null; i++)
-                    t = t._Children.FirstOrDefault(c => !c._Destroyed && (inactive || c.gameObject.activeInHierarchy) && c.gameObject.name == parts[i]);
+                {
+                    // NAME#N: the N-th (from 0) of the children of that name, such as a header's tabs.
+                    string name = parts[i]; int cut = name.LastIndexOf('#'), nth;
+                    if (cut > 0 && int.TryParse(name.Substring(cut + 1), out nth)) name = name.Substring(0, cut); else nth = 0;
+                    t = t._Children.Where(c => !c._Destroyed && (inactive || c.gameObject.activeInHierarchy) && c.gameObject.name == name).Skip(nth).FirstOrDefault();
+                }
                 if (t != null) return t.gameObject;
             }
             return null;
