@@ -236,6 +236,8 @@ namespace Start
             Host.RegisterPrefab("Prefabs/UI/UIMap", root => root.AddComponent<UIMapSystem>());
             Host.RegisterPrefab("Prefabs/GiftSystem", root => root.AddComponent<GiftSystem>());
             Host.RegisterPrefab("Prefabs/Gallery", root => root.AddComponent<GallerySystem>());
+            // A still cell shows its lock icon only when it is locked (StillItem.SetBlank).
+            Host.RegisterPrefab("Prefabs/UI/StillPanelUI", root => Child(root, "StillList/Panel/ListPanel00/StillItem/LockIcon").SetActive(false));
             Host.RegisterPrefab("Prefabs/Shop", root => root.AddComponent<ShopSystem>());
             Host.RegisterPrefab("Prefabs/Setting", root =>
             {
