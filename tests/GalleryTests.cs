@@ -201,6 +201,22 @@ namespace Tests
         }
 
         [Fact]
+        public void TheCallOfferedAtAVisitsEndPlaysInTheGalleryAndReturnsToThatVisitsRecord()
+        {
+            // The special visit from the debug menu, its two picks made, to the offer of its call.
+            var run = new Run().Boot(SceneDefine.NewVisitMenu).Do("frames 30", "gui menkai1_ID_4001", "frames 2", "gui 面会開始", "frames 200",
+                "tap Visitation/VisitTextArea/Choice/Button0", "frames 60", "tap Visitation/VisitTextArea", "frames 30",
+                "tap Visitation/VisitTextArea/Choice/Button2", "frames 60", "tap Visitation/VisitTextArea", "frames 90", "tap Visitation/VisitTextArea", "frames 120");
+            run.Do("tap " + Dialog + "dia_7000/Button0", "frames 200");
+            Assert.Contains("Text [Text \"さっきは来てくれてありがとう。\"]", run.Screen);
+
+            run.Do(NextLine, "frames 60", NextLine, "frames 100");
+            Assert.Contains("GalleryList_01(Clone)", run.Screen);
+            Assert.Contains("Title [Text \"スペシャル面会 1\"]", run.Screen);
+            Assert.False(UIMan.IsRequestTelephoneFromVisit);
+        }
+
+        [Fact]
         public void TheCallsSettingsButtonOpensTheSettingsAndItsEndButtonAsksBeforeEnding()
         {
             var run = Home();
@@ -210,9 +226,11 @@ namespace Tests
 
             run.Do("tap " + Call + "SoundSetting", "frames 5");
             Assert.Contains("SettingsUI_Multi(Clone)", run.Screen);
+            Assert.True(PauseManager.isPaused);
             Assert.Contains("Text [Text \"もしもし、僕だよ。\"]", run.Screen);
             run.Do(Back, "frames 5");
             Assert.DoesNotContain("SettingsUI_Multi(Clone)", run.Screen);
+            Assert.False(PauseManager.isPaused);
 
             run.Do("tap " + Call + "CallEnd_Button/DialogButton00", "frames 5", "tap " + Dialog + "dia_2000/Button1", "frames 30");
             Assert.Contains("TelephoneEvent(Clone)", run.Screen);
