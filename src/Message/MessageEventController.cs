@@ -4,7 +4,8 @@
  * of its row (the player's bubbles stay unread), then the typing indicator, then the line. At a
  * reply branch it keeps the choices in BranchCacheList and waits for RecvReply; a loop branch comes
  * back until every reply was used, and the used ones are kept in BranchLoopFlags. The row reached
- * is saved through TopicTextMan after every step, so Resume goes on from there.
+ * is saved through TopicTextMan after every step, so Resume goes on from there; a topic's end writes
+ * the save files (SaveMessageEnd).
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -224,6 +225,7 @@ namespace Message
                         Singleton<MessageTimer>.Ins.IsMobileMotion = false;
                         BranchLoopFlags.Clear();
                         Singleton<TopicTextMan>.Ins.EndTopic();
+                        SaveDataManager.I.SaveMessageEnd();
                         _StateMachine.SetState(State.Idle);
                         break;
 
