@@ -45,8 +45,7 @@ namespace UnityEngine
         public static IEnumerable<string> SceneNames { get { return Runtime.Loaded.Select(s => s.Name); } }
 
         /// <summary>The active object at a slash-separated path from a scene root (no placeholder growth);
-        /// with <paramref name="inactive"/>, an inactive one too, as an Inspector-wired button reaches it.
-        /// A part "Name#N" is the N-th (from 0) of the children so named, as in a list of clones.</summary>
+        /// with <paramref name="inactive"/>, an inactive one too, as an Inspector-wired button reaches it.</summary>
         public static GameObject Find(string path, bool inactive = false)
         {
             var parts = path.Trim('/').Split('/');
@@ -56,9 +55,10 @@ namespace UnityEngine
                 var t = r._Transform;
                 for (int i = 1; i < parts.Length && t != null; i++)
                 {
-                    int cut = parts[i].LastIndexOf('#'), n = 0;
-                    var name = cut > 0 && int.TryParse(parts[i].Substring(cut + 1), out n) ? parts[i].Substring(0, cut) : parts[i];
-                    t = t._Children.Where(c => !c._Destroyed && (inactive || c.gameObject.activeInHierarchy) && c.gameObject.name == name).Skip(n).FirstOrDefault();
+                    // NAME#N: the N-th (from 0) of the children of that name, such as a header's tabs.
+                    string name = parts[i]; int cut = name.LastIndexOf('#'), nth;
+                    if (cut > 0 && int.TryParse(name.Substring(cut + 1), out nth)) name = name.Substring(0, cut); else nth = 0;
+                    t = t._Children.Where(c => !c._Destroyed && (inactive || c.gameObject.activeInHierarchy) && c.gameObject.name == name).Skip(nth).FirstOrDefault();
                 }
                 if (t != null) return t.gameObject;
             }
