@@ -94,8 +94,6 @@ namespace Start
             Host.RegisterScene(SceneDefine.Visitation, "Visitation", () =>
             {
                 var root = SceneRoot(SceneMan.Scene.Visitation);
-                // A plain object: PauseManager pauses what is not marked NonPauseObject, and a
-                // placeholder would grow that mark.
                 Plain(root, "VisitController").AddComponent<VisitController>();
                 var touch = Plain(root, "TouchUI");
                 touch.AddComponent<RectTransform>();
@@ -229,6 +227,9 @@ namespace Start
                 root.AddComponent<Canvas>();
                 root.AddComponent<GraphicRaycaster>();
                 root.AddComponent<DialogSystem>();
+                // The dialogs answer while the game is paused (a call's end dialog opens after its
+                // Pause), so PauseManager leaves their raycaster running.
+                root.AddComponent<NonPauseObject>();
             });
             Host.RegisterPrefab("Prefabs/UI/Common/BackLog", root =>
             {

@@ -2,6 +2,7 @@
 using System.Linq;
 using InputDetection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -214,30 +215,25 @@ namespace Tests
         [Fact]
         public void PauseStopsBehavioursAndAnimatorsButTheMarkedOnesAndResumeRestoresThem()
         {
-            // Plain objects: a placeholder would grow the NonPauseObject mark that Pause asks for.
-            var run = new Run().Boot(SceneDefine.AdventureMenu).Do("frames 5");
-            var model = new GameObject("Model");
-            var animator = model.AddComponent<Animator>();
+            var run = new Run().Boot(SceneDefine.NewVisitMenu).Do("frames 5");
+            var fps = Host.Find("Common").GetComponent<Develop>();
+            var touch = Host.Find("TouchTest").GetComponent<TouchTest>();
+            var animator = Host.Find("Common/CommonCanvas/Btn_Corner(Clone)/Btn_Log", true).GetComponent<Animator>();
             animator.speed = 1.5f;
-            var fps = model.AddComponent<Develop>();
-            var marked = new GameObject("Marked");
-            marked.AddComponent<NonPauseObject>();
-            var touch = marked.AddComponent<TouchTest>();
-            var console = new GameObject("Console").AddComponent<DebugConsole>();
-
-            run.Do("frames 1");
-            Assert.Contains("Model\n  | box", run.Screen);
+            // The dialogs' raycaster, on an object marked NonPauseObject.
+            var dialogs = Host.Find("Common/CommonCanvas/Dialog(Clone)").GetComponent<GraphicRaycaster>();
+            Assert.Contains("Common\n  | box", run.Screen);
 
             PauseManager.Pause();
             PauseManager.Pause();
             run.Do("frames 1");
-            Assert.False(fps.enabled);
-            Assert.DoesNotContain("Model\n  | box", run.Screen);
+            Assert.False(fps.enabled || touch.enabled);
+            Assert.DoesNotContain("Common\n  | box", run.Screen);
             Assert.Equal(0f, animator.speed);
-            Assert.True(touch.enabled && console.enabled && PauseManager.Ins.enabled);
+            Assert.True(dialogs.enabled && SoundMan.Ins.enabled && PauseManager.Ins.enabled);
 
             PauseManager.Resume();
-            Assert.True(fps.enabled);
+            Assert.True(fps.enabled && touch.enabled);
             Assert.Equal(1.5f, animator.speed);
         }
 

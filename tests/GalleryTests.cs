@@ -222,15 +222,17 @@ namespace Tests
             var run = Home();
             OwnBonusCall();
             OpenGallery(run).Do(Top + "2", "frames 30", "tap " + Gallery + "GalleryList_02(Clone)/ListPanel/List_02", "frames 10",
-                "tap " + Window + "Button/PlayButton", "frames 120");
+                "tap " + Window + "Button/PlayButton", "frames 40");
 
-            run.Do("tap " + Call + "SoundSetting", "frames 5");
+            // The settings hold the line where it was typed to.
+            run.Do("tap " + Call + "SoundSetting", "frames 60");
             Assert.Contains("SettingsUI_Multi(Clone)", run.Screen);
             Assert.True(PauseManager.isPaused);
-            Assert.Contains("Text [Text \"もしもし、僕だよ。\"]", run.Screen);
-            run.Do(Back, "frames 5");
+            Assert.Contains("Text [Text \"もし\"]", run.Screen);
+            run.Do(Back, "frames 60");
             Assert.DoesNotContain("SettingsUI_Multi(Clone)", run.Screen);
             Assert.False(PauseManager.isPaused);
+            Assert.Contains("Text [Text \"もしもし、僕だよ。\"]", run.Screen);
 
             run.Do("tap " + Call + "CallEnd_Button/DialogButton00", "frames 5", "tap " + Dialog + "dia_2000/Button1", "frames 30");
             Assert.Contains("TelephoneEvent(Clone)", run.Screen);

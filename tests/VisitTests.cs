@@ -180,9 +180,16 @@ namespace Tests
         }
 
         [Fact]
-        public void ThePauseMenuLeavesTheVisitForTheHomeScreen()
+        public void ThePauseMenuHoldsTheLineAndMotionUntilResumeAndItsExitLeavesForTheHomeScreen()
         {
-            var run = Visit("menkai1_ID_0001").Do("tap Common/CommonCanvas/Btn_Corner(Clone)/Btn_Log", "frames 5");
+            const string Pause = "tap Common/CommonCanvas/Btn_Corner(Clone)/Btn_Log";
+            var run = Visit("menkai1_ID_0001").Do(TextWindow, "frames 3", Pause, "frames 60");
+            Assert.Contains("Text [Text \"ち\"]", run.Screen);
+            Assert.DoesNotContain("モーション終了 b:hm001_km0010", run.Log.ToString());
+
+            run.Do("tap Visitation/PauseMenu/Menu/Resume", "frames 60");
+            Assert.Contains("モーション終了 b:hm001_km0010", run.Log.ToString());
+            run.Do(Pause, "frames 5");
             Assert.Contains("Exit [Button]", run.Screen);
             run.Do("tap Visitation/PauseMenu/Menu/Exit", "frames 60");
             Assert.Contains("ExitFromMenu", run.Log.ToString());

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (not Unity's code): GameObject, the node of the object tree that
 // holds components. A placeholder object (a scene root of the start program's builders, a prefab or
 // scene content that is not written) grows what the code asks of it: GetComponent<T> adds a missing
-// T and Transform.Find makes a missing child.
+// T (but for an empty marker) and Transform.Find makes a missing child.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -87,6 +87,10 @@ namespace UnityEngine
                 return _Transform;
             }
             if (type.IsAbstract || type.IsInterface || !typeof(Component).IsAssignableFrom(type)) return null;
+            // An empty MonoBehaviour only marks its object (NonPauseObject): grown, it would only
+            // change what its presence decides, so a query for one finds nothing, as in Unity.
+            if (type.BaseType == typeof(MonoBehaviour) && type.GetMembers(BindingFlags.DeclaredOnly | BindingFlags.Instance
+                | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).All(m => m is ConstructorInfo)) return null;
             return AddComponent(type);
         }
 
