@@ -1,6 +1,8 @@
 /*
  * One dialog window made by DialogSystem: its message Text, its Icon and its buttons. A button
- * runs its event and closes the window; Cancel (the back key) runs the cancel event and closes it.
+ * runs its event and closes the window (a dialog given only a cancel event runs that from its
+ * button); Cancel (the back key, on a dialog given a cancel event) runs the cancel event and
+ * closes it.
  */
 using UnityEngine;
 using UnityEngine.Events;
@@ -34,6 +36,10 @@ public class DialogController : UIMonoBehaviour
         }
 
         var actions = new UnityAction[] { events.button0event, events.button1event, events.button2event, events.button3event };
+        if (buttonCount == 1 && actions[0] == null)
+        {
+            actions[0] = events.buttonCancel;
+        }
         for (int i = 0; i < buttonCount; i++)
         {
             var action = actions[i];
@@ -66,7 +72,7 @@ public class DialogController : UIMonoBehaviour
     void Update()
     {
         // 最前面のダイアログだけがバックキーを受け付ける
-        if (Input.GetKeyDown(KeyCode.Escape) && Singleton<DialogSystem>.Ins.GetLatestDialogController() == this)
+        if (_Events.buttonCancel != null && Input.GetKeyDown(KeyCode.Escape) && Singleton<DialogSystem>.Ins.GetLatestDialogController() == this)
         {
             Cancel();
         }

@@ -160,8 +160,10 @@ namespace Tests
             var first = OptionsOnTitle();
             File.WriteAllText(RestoreModule.HaveToRestoreFilePath, string.Empty);
 
-            var run = new Run(first.SavePath).Boot().Do("frames 300");
+            // The back key leaves dia_0007, which has no cancel event, where it is.
+            var run = new Run(first.SavePath).Boot().Do("frames 300", "key Escape", "frames 10");
             Assert.StartsWith("Logo", run.Screen);
+            Assert.Contains("Dialog_dia_0007", run.Screen);
             run.Do(Press("dia_0007"), "frames 60", Press("dia_0010"), "frames 200");
             Assert.StartsWith("Title", run.Screen);
             Assert.False(File.Exists(RestoreModule.HaveToRestoreFilePath));

@@ -161,7 +161,9 @@ namespace Tests
             var run = ThroughTrailer("ev1_0101", 2, "Visitation/SNSandNextEP/NextEpisodeUI/EpNext01(Clone)/");
             Assert.Contains("面会[menkai1_ID_0104]を開始", run.Log.ToString());
             Assert.Contains("Dialog_dia_1604", run.Screen);
-            run.Do("tap " + Dialog + "dia_1604/Button1", "frames 10", "key Escape", "frames 60");
+            run.Do("tap " + Dialog + "dia_1604/Button1", "frames 10");
+            // The offer declined: dia_1600, whose one button does what its back key does.
+            run.Do("tap " + Dialog + "dia_1600/Button0", "frames 60");
             Assert.StartsWith("MainMenu", run.Screen);
 
             Scenario(run.SavePath, null);
