@@ -3,6 +3,7 @@
 // the prefabs that the code loads by path and expects to carry the game's own components get
 // theirs, with the Inspector references the code needs. Everything else grows on demand
 // (placeholders).
+using System.Collections;
 using System.Reflection;
 using Message;
 using UnityEngine;
@@ -32,7 +33,9 @@ namespace Start
         {
             Host.RegisterScene(SceneDefine.OBBLoad, "OBBLoad", () =>
             {
-                Host.Placeholder("OBBLoad").AddComponent<OBBLoadSystem>();
+                var system = Host.Placeholder("OBBLoad").AddComponent<OBBLoadSystem>();
+                // The logo's fade over its time, which the Inspector would give: in, held, out.
+                SetField(system, "_animCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.25f, 1f), new Keyframe(0.75f, 1f), new Keyframe(1f, 0f)));
             });
 
             Host.RegisterScene(SceneDefine.Logo, "Logo", () =>
@@ -265,6 +268,10 @@ namespace Start
                 root.AddComponent<UIShopInfo>();
             });
 
+            // The next-episode trailers (EpNext{character}{episode}), with their Start clip's part.
+            for (int chara = 0; chara < 2; chara++)
+                for (int episode = 0; episode < 10; episode++)
+                    Host.RegisterPrefab("Prefabs/UI/EpNext/EpNext" + chara + episode, root => root.AddComponent<TrailerStart>());
             Host.RegisterPrefab("Prefabs/UI/UIMap", root => root.AddComponent<UIMapSystem>());
             Host.RegisterPrefab("Prefabs/GiftSystem", root => root.AddComponent<GiftSystem>());
             Host.RegisterPrefab("Prefabs/Gallery", root => root.AddComponent<GallerySystem>());
@@ -393,6 +400,22 @@ namespace Start
             {
                 var animator = GetComponent<Animator>();
                 if (!animator.IsName(State) && animator.IsEndState()) animator.Play(State);
+            }
+        }
+
+        /// <summary>
+        /// What a trailer's Start clip does, which its controller would play: once Button00 sets
+        /// the Start trigger, the clip plays for its time and then makes Button01 pressable.
+        /// </summary>
+        class TrailerStart : MonoBehaviour
+        {
+            IEnumerator Start()
+            {
+                var animator = GetComponent<Animator>();
+                while (!animator.GetBool("Start")) yield return null;
+                animator.Play("Start");
+                while (!animator.IsEndState()) yield return null;
+                transform.Find("Button01").GetComponent<Button>().interactable = true;
             }
         }
 

@@ -168,6 +168,7 @@ namespace Start
                     case Text t: w.Write(" [Text \"" + t.text.Replace("\n", "\\n") + "\"]"); break;
                     case Image i when i.sprite != null: w.Write(" [Image " + i.sprite.name + "]"); break;
                     case RawImage r when r.color.a > 0f: w.Write(" [RawImage " + r.color + "]"); break;
+                    case SpriteRenderer r when r.color.a > 0f: w.Write(" [SpriteRenderer " + r.color + "]"); break;
                     case Button b: w.Write(b.interactable ? " [Button]" : " [Button disabled]"); break;
                     case Slider s: w.Write(" [Slider " + s.value + "]"); break;
                     case CanvasGroup g when g.alpha == 0f: w.Write(" [hidden]"); break;

@@ -9,7 +9,10 @@ namespace Tests
         [Fact]
         public void FirstStartShowsTheTermsUntilOkThenTheTitleAndASecondStartSkipsThem()
         {
-            var run = new Run().Boot().Do("frames 300");
+            // The logo fades in first.
+            var run = new Run().Boot().Do("frames 10");
+            Assert.Contains("title_fennefen_0 [SpriteRenderer RGBA(1.000, 1.000, 1.000, 0.259)]", run.Screen);
+            run.Do("frames 290");
             Assert.Contains("UserPolicy", run.Screen);
             Assert.Contains("By tapping OK you agree", run.Screen);
 

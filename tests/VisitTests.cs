@@ -149,10 +149,9 @@ namespace Tests
             run.Do("frames 100");
             for (int i = 0; i < lines; i++) run.Do(TextWindow, "frames 60");
             run.Do("frames 60", "tap " + trailer + "Button00", "frames 10");
-            // The trailer's animation makes its end button pressable; the stand-in Animator plays no
-            // clips, so the test does that part.
-            GameObject.Find(trailer + "Button01").GetComponent<UnityEngine.UI.Button>().interactable = true;
-            return run.Do("tap " + trailer + "Button01", "frames 60");
+            Assert.Contains("Button01 [Button disabled]", run.Screen);
+            // The trailer's Start clip, a second long, makes its end button pressable.
+            return run.Do("frames 30", "tap " + trailer + "Button01", "frames 60");
         }
 
         [Fact]
