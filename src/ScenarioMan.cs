@@ -7,6 +7,7 @@
  * scene. When a requested visit ends the story moves to the next row, except after the last visit
  * of an episode: then the trailer is reserved and the story waits until the next episode is bought.
  */
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -347,7 +348,15 @@ public class ScenarioMan : InitSingleton<ScenarioMan>
 	bool StartVisit(string visitID)
 	{
 		VisitTableMan.Ins.RequestVisit(visitID);
-		SceneMan.Change(SceneMan.Scene.Visitation);
+		// Handed to SceneMan a frame later: a change started inside another (the room's swap
+		// back to the menu) is dropped when that one ends.
+		StartCoroutine(ChangeToVisitation());
 		return true;
+	}
+
+	IEnumerator ChangeToVisitation()
+	{
+		yield return null;
+		SceneMan.Change(SceneMan.Scene.Visitation);
 	}
 }

@@ -48,6 +48,16 @@ namespace Tests
         }
 
         [Fact]
+        public void HomeFromTheRoomStartsTheVisitThatTheDayChangeRequested()
+        {
+            var run = NewGame().Do("tap MainMenu/MainMenuSystem/Btn_Clock", "frames 30",
+                "tap MainMenu/MainMenuSystem/TimerDialog/Window/ButtonSet_5/DialogButton01_1", "frames 90",
+                EnterRoom, "frames 30", "tap " + Home, "frames 120");
+            Assert.Contains("面会[menkai1_ID_0001]を開始", run.Log.ToString());
+            Assert.StartsWith("Visitation", run.Screen);
+        }
+
+        [Fact]
         public void LightsShowTheSlotOfTheTimeOfDayAndGoOffOutOfFocus()
         {
             var run = InRoom();
