@@ -1,7 +1,8 @@
 /*
  * Holds the messenger's topic tables and the topics the player can start. OnTriggerInitialize reads
  * the topic table (five sheets) and the income table, restores each topic's state from
- * Save.TopicData, and puts every topic not yet taken into the tab its row names, marked New. The
+ * Save.TopicData, and puts every topic not yet taken into the tab its row names, marked New (a
+ * memorial topic only where its visit is one of the current character's shop items). The
  * messenger lists a tab's topics, clears the New marks of the tabs viewed, and removes a topic
  * once it is sent.
  */
@@ -248,6 +249,10 @@ public class TopicMan : InitSingleton<TopicMan>
         //まだ取得していないトピックをタブに置く
         foreach (var table in TableDataList.SelectMany(sheet => sheet))
         {
+            if (table.SetSPVisitID.HasValue() && Singleton<ShopItemMan>.Ins.GetDataFromEtcID(table.SetSPVisitID) == null)
+            {
+                continue;
+            }
             if (TopicFlags[table.Sheet][table.ID] == TopicState.None)
             {
                 AddStockTopic(table.ID);

@@ -144,7 +144,7 @@ namespace Tests
             var run = Home();
             Visited("menkai1_ID_0104");
             OpenGallery(run).Do(Top + "0", "frames 30");
-            Assert.Contains("EP_1\n          Text [Text \"Episode 1\"]\n        エピソード1 面会1 [Button]", run.Screen);
+            Assert.Contains("EP_1\n          Text [Text \"Episode1\"]\n        エピソード1 面会1 [Button]", run.Screen);
             var tabs = Host.Find("Common/CommonCanvas/OS_Footer_and_Header(Clone)/Header/Tab/LayoutGroup_Text").GetComponentsInChildren<Text>();
             Assert.Equal(new[] { "Story", "Quest", "Dream" }, tabs.Select(t => t.text));
             // The memorial and special visits, not bought, are listed greyed out on their tabs.
@@ -156,6 +156,7 @@ namespace Tests
             Host.Tap(tabs[0].transform.parent.gameObject);
 
             run.Do("tap " + Gallery + "GalleryList_01(Clone)/ListPanel/エピソード1 面会1", "frames 10");
+            Assert.Contains("Info [Text \"彼との物語の続き。\"]", run.Screen);
             Assert.False(Singleton<GalleryVisitMan>.Ins.IsNew("menkai1_ID_0104"));
             run.Do("tap " + Window + "Button/PlayButton", "frames 100");
             Assert.Contains("面会[menkai1_ID_0104]を開始", run.Log.ToString());

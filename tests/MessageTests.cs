@@ -123,12 +123,17 @@ namespace Tests
             Assert.Contains("[Text \"「Plans for tomorrow」/End\"]", run.Screen);
             Assert.DoesNotContain("t_MSG_NPCWritingPanel", run.Screen);
             Assert.False(Singleton<TopicTextMan>.Ins.IsTopicProgress);
+            run.Do("tap " + Corner + "Btn_Log", "frames 10");
+            Assert.Contains("Text00 [Text \"Episode 1\"]", run.Screen);
         }
 
         [Fact]
         public void TheQuestClearStampUnlocksItsStillIntoTheGallerySaveAndShowsIt()
         {
-            var run = Wait(SendTopic(Messenger(), 2, 0), 2);
+            var run = Messenger();
+            // The Quest tab holds Haruto's own memorial topic only.
+            Assert.Equal(new[] { "tp4001" }, Singleton<TopicMan>.Ins.GetSelectList(2).Select(t => t.ID).Where(id => Singleton<TopicMan>.Ins.GetTopicData(id).Sheet == 4));
+            Wait(SendTopic(run, 2, 0), 2);
             Assert.Contains("[Text \"Get the picture\"]", run.Screen);
 
             run.Do("tap " + Board + "t_MSG_Clear(Clone)/Button", "frames 5");

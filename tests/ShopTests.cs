@@ -52,6 +52,7 @@ namespace Tests
             Assert.True(Shown(Item(0) + "SaleObj") && Shown(Item(0) + "PriceDownObj"));
             Assert.True(Shown(Item(1) + "BuyRibbon") && !Shown(Item(1) + "Yen000Text"));
             Assert.Equal("¥480", Text(Item(2) + "Yen000Text/Text"));
+            Assert.Equal("彼との物語の続き。", Text(Item(2) + "InfoText/Text"));
         }
 
         [Fact]
@@ -80,6 +81,7 @@ namespace Tests
             Assert.False(Shown(Info));
             run.Do("tap " + Item(2) + "Button", "frames 5");
             Assert.Equal("エピソード2", Text(Info + "Title"));
+            Assert.Equal("彼との物語の続き。", Text(Info + "Info"));
             run.Do("tap " + Info + "Button/BuyButton", "frames 5");
             Assert.True(Shown(Dialogs + "Dialog_dia_0004"));
             Assert.True(Shown(Info + "Button/BuyButton"));

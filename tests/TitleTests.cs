@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -101,6 +102,8 @@ namespace Tests
             var system = SaveDataManager.I.GetSaveData<Save.SystemData>();
             Assert.Equal((int)UIDef.Chara.Aoi, system.CharacterNoNow);
             Assert.Equal("ev2_0000", system.ScenarioData(UIDef.Chara.Aoi).ScenarioID);
+            // Her Quest tab holds her own memorial topic only.
+            Assert.Equal(new[] { "tp4002" }, Singleton<TopicMan>.Ins.GetSelectList(2).Select(t => t.ID).Where(id => Singleton<TopicMan>.Ins.GetTopicData(id).Sheet == 4));
         }
 
         [Fact]
