@@ -348,9 +348,13 @@ public class ScenarioMan : InitSingleton<ScenarioMan>
 	bool StartVisit(string visitID)
 	{
 		VisitTableMan.Ins.RequestVisit(visitID);
-		// Handed to SceneMan a frame later: a change started inside another (the room's swap
-		// back to the menu) is dropped when that one ends.
-		StartCoroutine(ChangeToVisitation());
+		// While the title loads, the change joins the running load at once. Otherwise it is handed
+		// to SceneMan a frame later: a change started inside another (the room's swap back to the
+		// menu) is dropped when that one ends.
+		if (UIMan.IsTitleLoad)
+			SceneMan.Change(SceneMan.Scene.Visitation);
+		else
+			StartCoroutine(ChangeToVisitation());
 		return true;
 	}
 

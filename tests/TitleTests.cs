@@ -132,6 +132,15 @@ namespace Tests
             Assert.StartsWith("MainMenu", run.Screen);
             Assert.Equal("ev2_0000", Singleton<ScenarioMan>.Ins.InProgressID);
             Assert.Equal(MainSystem.TimeZone.Night, SaveDataManager.I.GetSaveData<Save.Scenario>().TimeZone);
+
+            // Rest into the morning requests her first visit; Continue plays it and returns home.
+            run.Do("tap MainMenu/MainMenuSystem/Btn_Clock", "frames 40", "tap MainMenu/MainMenuSystem/TimerDialog/Window/ButtonSet_5/DialogButton01_1", "frames 60");
+            run = ToCharacterSelect(new Run(run.SavePath), false).Do("send Title/Canvas OnContinue", "frames 300");
+            Assert.StartsWith("Visitation", run.Screen);
+            Assert.Contains("面会[menkai2_ID_0001]を開始", run.Log.ToString());
+            run.Do("tap Visitation/VisitTextArea", "frames 60", "tap Visitation/VisitTextArea", "frames 260");
+            Assert.StartsWith("MainMenu", run.Screen);
+            Assert.Equal(MainSystem.TimeZone.Morning, SaveDataManager.I.GetSaveData<Save.Scenario>().TimeZone);
         }
 
         [Fact]
