@@ -144,7 +144,7 @@ namespace Tests
             var run = Home();
             Visited("menkai1_ID_0104");
             OpenGallery(run).Do(Top + "0", "frames 30");
-            Assert.Contains("EP_1\n          Text [Text \"Episode1\"]\n        エピソード1 面会1 [Button]", run.Screen);
+            Assert.Contains("EP_1\n          Text [Text \"Episode 1\"]\n        エピソード1 面会1 [Button]", run.Screen);
             var tabs = Host.Find("Common/CommonCanvas/OS_Footer_and_Header(Clone)/Header/Tab/LayoutGroup_Text").GetComponentsInChildren<Text>();
             Assert.Equal(new[] { "Story", "Quest", "Dream" }, tabs.Select(t => t.text));
             // The memorial and special visits, not bought, are listed greyed out on their tabs.

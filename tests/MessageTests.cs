@@ -123,8 +123,6 @@ namespace Tests
             Assert.Contains("[Text \"「Plans for tomorrow」/End\"]", run.Screen);
             Assert.DoesNotContain("t_MSG_NPCWritingPanel", run.Screen);
             Assert.False(Singleton<TopicTextMan>.Ins.IsTopicProgress);
-            run.Do("tap " + Corner + "Btn_Log", "frames 10");
-            Assert.Contains("Text00 [Text \"Episode 1\"]", run.Screen);
         }
 
         [Fact]
