@@ -276,7 +276,7 @@ public class AdventureMenu : MonoBehaviour
 
             GUILayout.Space(20f);
 
-            GUILayout.Box(AdvIDList[SelectSheet][SelectIdx], GUILayout.Width(200));
+            GUILayout.Box(SelectIdx < AdvIDList[SelectSheet].Count ? AdvIDList[SelectSheet][SelectIdx] : string.Empty, GUILayout.Width(200));
             if (GUILayout.Button("イベント再生", GUILayout.Width(200), GUILayout.Height(40)))
             {
                 isEvent = true;
