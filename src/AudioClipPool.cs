@@ -97,8 +97,9 @@ public class AudioClipPool : Singleton<AudioClipPool>
     {
         if (IsCachedBGM(bgmclip.name))
         {
-            // A clip with a cached name is still appended after the error is logged.
+            // A clip with a cached name is not appended; the error is logged.
             Debug.LogError("分割ＢＧＭキャッシュ登録　すでにあるかも！");
+            return;
         }
         _SplitBGMLoadCache.Add(bgmclip);
         CreateIndexBGM();
