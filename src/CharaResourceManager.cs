@@ -88,6 +88,7 @@ public class CharaResourceManager : Singleton<CharaResourceManager> {
         _IsLoading = true;
         _IsEndLoad = false;
         _LoadedData.Clear();
+        _DataIndex.Clear();
 
         Resources.UnloadUnusedAssets();
 
