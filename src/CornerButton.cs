@@ -382,7 +382,7 @@ public class CornerButton : Singleton<CornerButton>
 		//オブジェクトそのものをOn/Offする
 		btn.gameObject.SetActive( isActive );
 		//ボタンが押せなくなる見た目にする
-		btn.GetComponent<UnityEngine.UI.Image>().enabled = isActive;
+		btn.GetComponent<UnityEngine.UI.Image>().enabled = isActive && !TutorialController.isDescription;
 	}
 	#endregion
 
