@@ -285,7 +285,8 @@ public class EquipmentMan : MonoBehaviour
         continue;
       }
 
-      var o = Instantiate(AB.AssetBundleManager.LoadAsset("Prefabs/goods/" + data.Key)) as GameObject;
+      var asset = AB.AssetBundleManager.LoadAsset("Prefabs/goods/" + data.Key);
+      var o = asset != null ? Instantiate(asset) as GameObject : null;
       if (o == null)
       {
         Debug.LogWarning("オブジェクト生成に失敗しました。 Prefabs/goods/" + data.Key );
