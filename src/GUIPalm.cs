@@ -109,14 +109,15 @@ public class GUIPalm : MonoBehaviour
 
         for (int i = 0; i < value.Length; i++)
         {
+            string label = text[i];
             if (value[i])
             {
-                // The Yellow result is stored back into the caller's text array element, not into
-                // a local copy.
-                text[i] = text[i].Yellow();
+                // The Yellow result is stored into a local copy, not back into the caller's text
+                // array element.
+                label = text[i].Yellow();
             }
 
-            v[i] = GUILayout.Toggle(value[i], text[i], toggle, new GUILayoutOption[2] { GUILayout.Width(Rate(width)), GUILayout.Height(Rate(height)) });
+            v[i] = GUILayout.Toggle(value[i], label, toggle, new GUILayoutOption[2] { GUILayout.Width(Rate(width)), GUILayout.Height(Rate(height)) });
         }
 
         // value is never changed here, so the caller must apply the returned index. A box that has
@@ -160,12 +161,13 @@ public class GUIPalm : MonoBehaviour
 
         for (int i = 0; i < value.Length; i++)
         {
+            string label = text[i];
             if (value[i])
             {
-                text[i] = text[i].Yellow();
+                label = text[i].Yellow();
             }
 
-            v[i] = GUILayout.Toggle(value[i], text[i], toggle, new GUILayoutOption[2] { GUILayout.Width(Rate(width)), GUILayout.Height(Rate(height)) });
+            v[i] = GUILayout.Toggle(value[i], label, toggle, new GUILayoutOption[2] { GUILayout.Width(Rate(width)), GUILayout.Height(Rate(height)) });
         }
         GUILayout.EndHorizontal();
 
