@@ -82,18 +82,22 @@ public class InGameInitializer : Singleton<InGameInitializer> {
 
         Debug.Log("[InGameInitializer][6]");
         int listPos = 0;
-        // The list must not change while this loop runs, because a List enumerator throws on
-        // modification. Calling Entry or Exit from inside OnTriggerInitialize would change it.
-        foreach (var init in _InitializeList) {
+        // The loop walks a copy of the list, so Entry or Exit may change the list while it runs.
+        // Entries removed in the meantime are skipped.
+        var initList = _InitializeList.ToList();
+        foreach (var init in initList) {
             Debug.Log("[InGameInitializer][7]" + init.GetType().ToString());
-            init.OnTriggerInitialize();
+            if (_InitializeList.Contains(init)) {
+                init.OnTriggerInitialize();
+            }
             listPos++;
             // With four initializers, Rate goes 0.25, 0.5, 0.75, 1, one step per frame. An empty
-            // list leaves it at 0.
-            _Rate = listPos / (float)_InitializeList.Count;
+            // list sets it to 1 once the loop ends.
+            _Rate = listPos / (float)initList.Count;
             Debug.Log("[InGameInitializer][8]" + _Rate);
             yield return null;
         }
+        _Rate = 1;
         Debug.Log("[InGameInitializer][9]EndCorutine");
         yield break;
     }
