@@ -185,8 +185,8 @@ public class ItemMan : InitSingleton<ItemMan>
     {
         int idx = DataList.FindIndex((ItemData data) => { return data.ID == id; });
         int now = DataList[idx].HaveCount + num;
-        // Only the upper bound is applied: a count of 4 plus 3 becomes 5.
-        now = UnityEngine.Mathf.Min(now, ITEM_TYPEMAX);
+        // The count is kept between 0 and the upper bound: a count of 4 plus 3 becomes 5.
+        now = UnityEngine.Mathf.Clamp(now, 0, ITEM_TYPEMAX);
         DataList[idx].HaveCount = now;
 
         // Any decrease marks the item as not new.

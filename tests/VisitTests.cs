@@ -111,14 +111,16 @@ namespace Tests
             Assert.Contains("また今度、ゆっくり話そう。", run.Screen);
         }
 
-        [Fact]
-        public void AtTheEndTheLinkedPhoneEventIsOfferedTheVisitsItemUsedAndTheHomeScreenShown()
+        [Theory]
+        [InlineData(1)]
+        [InlineData(0)]
+        public void AtTheEndTheLinkedPhoneEventIsOfferedTheVisitsItemUsedAndTheHomeScreenShown(int held)
         {
             var run = Visit("menkai1_ID_4001");
-            Singleton<ItemMan>.Ins.VaryItem("item_002", 1);
+            Singleton<ItemMan>.Ins.VaryItem("item_002", held);
             Choose(Choose(run, 0).Do(TextWindow, "frames 30"), 2).Do(TextWindow, "frames 90", TextWindow, "frames 120");
             Assert.Contains("Dialog_dia_7000", run.Screen);
-            Assert.Equal(1, Singleton<ItemMan>.Ins.GetHaveCount("item_002"));
+            Assert.Equal(held, Singleton<ItemMan>.Ins.GetHaveCount("item_002"));
 
             run.Do("tap " + Dialog + "dia_7000/Button1", "frames 60");
             Assert.Equal(0, Singleton<ItemMan>.Ins.GetHaveCount("item_002"));
