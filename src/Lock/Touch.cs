@@ -186,11 +186,15 @@ namespace Lock
 				if (Input.GetMouseButton(1))
 				{
 					touch.State = Touch.STATE.CANCEL;
+					_cancels.Add(touch);
 				}
 				else
 				{
 					touch.State = Touch.STATE.END;
+					_ends.Add(touch);
 				}
+				_stays.Remove(touch);
+				_moves.Remove(touch);
 			}
 		}
 	}
