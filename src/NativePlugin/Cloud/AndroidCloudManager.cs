@@ -650,10 +650,12 @@ namespace NativePlugin.Cloud
 				ChangeState(STATUS.CONFLICT_WAIT);
 			}break;
 			
-			// A failed version load only logs and stays in CONFLICT_RESOLVE, so the next call
-			// checks the status again.
+			// A failed version load logs, shows the conflict error dialog and then ends the
+			// operation.
 			case CloudStorage.STATUS.INTERNAL_ERROR:
 				Log("[sAppCloudStorage] conflict : Load versions is failed.");
+				ChangeState(STATUS.CONFLICT_VIEW_ERROR);
+				mResult = RESULT.CONFLICT_ERROR;
 				break;
 			
 			default:
