@@ -392,7 +392,7 @@ namespace NativePlugin.Cloud
         public override void ResolveConflict(CloudVersion pCloudVersion)
         {
             // Passes the chosen version's state key and the C# flag mUseServerVersion. That flag
-            // is separate from the Java-side value written by setUseServerVersion.
+            // is set by setUseServerVersion along with the Java-side value.
             resolveSavedGamesConflict(pCloudVersion.mStateKey, mUseServerVersion);
         }
         
@@ -591,6 +591,7 @@ namespace NativePlugin.Cloud
         /// </summary>
         public void setUseServerVersion(bool f)
         {
+            mUseServerVersion = f;
             SaveGameClient.Call("setUseServerVersion", f);
         }
         
