@@ -889,15 +889,16 @@ namespace NativePlugin.Cloud
 
         #region Event
         /// <summary>
-        /// Clears the callback after it fires, so each BeginSaveCloud reports at most once; the
-        /// field is cleared only after Invoke returns, so a callback that throws stays set.
+        /// Clears the callback as it fires, so each BeginSaveCloud reports at most once; the
+        /// field is cleared before Invoke, so a callback may start another save with a new one.
         /// </summary>
         protected virtual void OnSaved(RESULT result)
         {
             if (null != mOnSavedCallback)
             {
-                mOnSavedCallback.Invoke(result);
+                var callback = mOnSavedCallback;
                 mOnSavedCallback    = null;
+                callback.Invoke(result);
             }
         }
 
@@ -905,8 +906,9 @@ namespace NativePlugin.Cloud
         {
             if (null != mOnLoadedCallback)
             {
-                mOnLoadedCallback.Invoke(result, native);
+                var callback = mOnLoadedCallback;
                 mOnLoadedCallback   = null;
+                callback.Invoke(result, native);
             }
         }
         protected virtual void OnCheckedAvailability(bool result)
