@@ -316,7 +316,7 @@ public static class NativeGooglePlay
     // A null field is skipped, so Close can be called repeatedly. Because the parameter is passed
     // by ref, the caller's static field itself is set to null.
     if (cls == null) { return; }
-    AndroidJNI.DeleteGlobalRef(cls.GetRawClass());
+    cls.Dispose();
     cls = null;
     return;
   }
@@ -327,7 +327,7 @@ public static class NativeGooglePlay
   public static void DeleteGlobalRef(ref AndroidJavaObject obj)
   {
     if (obj == null) { return; }
-    AndroidJNI.DeleteGlobalRef(obj.GetRawObject());
+    obj.Dispose();
     obj = null;
     return;
   }

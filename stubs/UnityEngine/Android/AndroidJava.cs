@@ -83,7 +83,6 @@ namespace UnityEngine
     {
         public static IntPtr FindClass(string name) { return JavaVM.NewRef(JavaVM.FindClass(name)); }
         public static IntPtr NewGlobalRef(IntPtr obj) { return JavaVM.NewRef(JavaVM.Deref(obj)); }
-        public static void DeleteGlobalRef(IntPtr obj) { JavaVM.DeleteRef(obj); }
         public static bool CallBooleanMethod(IntPtr obj, IntPtr methodID, jvalue[] args) { return (bool)JavaVM.CallJni(obj, methodID, args); }
         public static IntPtr CallObjectMethod(IntPtr obj, IntPtr methodID, jvalue[] args) { return JavaVM.NewRef(JavaVM.CallJni(obj, methodID, args)); }
         public static string CallStringMethod(IntPtr obj, IntPtr methodID, jvalue[] args) { return (string)JavaVM.CallJni(obj, methodID, args); }
