@@ -439,9 +439,20 @@ namespace NativePlugin
                     {
                         return true;
                     }
-                // Only STATUS_OPEN_ERROR ends the load with an error; any other status keeps the
+                // Any error status ends the load with an error; any other status keeps the
                 // method returning false.
+                case iOSCloudStatusCode.STATUS_STATE_KEY_NOT_FOUND:
+                    mStatus = (uint)Status.STATE_KEY_NOT_FOUND;
+                    return true;
+                case iOSCloudStatusCode.STATUS_STATE_KEY_LIMIT_EXCEEDED:
+                    mStatus = (uint)Status.STATE_KEY_LIMIT_EXCEEDED;
+                    return true;
+                case iOSCloudStatusCode.STATUS_CREATE_ERROR:
                 case iOSCloudStatusCode.STATUS_OPEN_ERROR:
+                case iOSCloudStatusCode.STATUS_READ_ERROR:
+                case iOSCloudStatusCode.STATUS_WRITE_ERROR:
+                case iOSCloudStatusCode.STATUS_CLOSE_ERROR:
+                case iOSCloudStatusCode.STATUS_REMOVE_ERROR:
                     mStatus = (uint)Status.STORAGE_ERROR;
                     return true;
                 default:
