@@ -337,7 +337,7 @@ namespace Preference
 		/// </summary>
 		protected static string Escape( string s )
 		{
-			return s.Replace( K_V_SEPARATOR, "\\" + K_V_SEPARATOR ).Replace( PARAM_SEPARATOR, "\\" + PARAM_SEPARATOR );
+			return s.Replace( K_V_SEPARATOR, K_V_SEPARATOR.Insert( 1, "\\" ) ).Replace( PARAM_SEPARATOR, PARAM_SEPARATOR.Insert( 1, "\\" ) );
 		}
 
 		/// <summary>
@@ -345,7 +345,7 @@ namespace Preference
 		/// </summary>
 		protected static string Capture( string s )
 		{
-			return s.Replace( "\\" + K_V_SEPARATOR, K_V_SEPARATOR ).Replace( "\\" + PARAM_SEPARATOR, PARAM_SEPARATOR );
+			return s.Replace( K_V_SEPARATOR.Insert( 1, "\\" ), K_V_SEPARATOR ).Replace( PARAM_SEPARATOR.Insert( 1, "\\" ), PARAM_SEPARATOR );
 		}
 
 
@@ -913,6 +913,7 @@ namespace Preference
 		{
 			//データのシリアライズを行う
 			string stream = Serialize();
+			if( string.IsNullOrEmpty( stream ) && _PrefsTable.Count > 0 ) return;
 
 			//SaveData書き出し
 			if( !Directory.Exists( path ) ) Directory.CreateDirectory( path );
