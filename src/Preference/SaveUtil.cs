@@ -105,7 +105,10 @@ namespace Preference {
 
             try {
                 // バックアップを作成
-                createBackup(absrootpath);
+                if (!createBackup(absrootpath)) {
+                    Debug.LogError("SaveDataPackModule UnPack : Backup Failed !!");
+                    return false;
+                }
 
                 // 復元処理
                 StreamWriter sr = null;
@@ -132,8 +135,9 @@ namespace Preference {
                 // バックアップを削除するためのフラグを立てる。
                 IsNeedRollback = true;
             } catch (Exception e) {
-                // ファイル作成中のエラーなら何もしない
+                // ファイル作成中のエラーなら失敗として返す
                 Debug.LogError("SaveDataPackModule UnPack : " + e);
+                return false;
             } finally {
                 // Rollbackを行わないで良いのであれば、バックアップディレクトリを削除する
                 if (IsNeedRollback) {
@@ -244,8 +248,8 @@ namespace Preference {
                 if (isExceptFile(relativeName)) continue;
 
                 if (!string.IsNullOrEmpty(Path.GetDirectoryName(relativeName))) {
-                    if (Directory.Exists(path + "/" + Path.GetDirectoryName(relativeName))) {
-                        Directory.Delete(path + "/" + Path.GetDirectoryName(relativeName), true);
+                    if (File.Exists(path + "/" + relativeName)) {
+                        File.Delete(path + "/" + relativeName);
                     }
                 } else {
                     if (File.Exists(path + "/" + relativeName)) {
