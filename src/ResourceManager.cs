@@ -62,6 +62,7 @@ public class ResourceManager : Singleton<ResourceManager>
     if(Ins.DataIndex.ContainsKey(name))
     {
       image.sprite = Ins._LoadedData[Ins.DataIndex[name]];
+      return;
     }
 
     CharaResourceManager.SetSprite(ref image, name);
@@ -112,6 +113,7 @@ public class ResourceManager : Singleton<ResourceManager>
     _LoadRate = 0;
     _IsEndLoad = false;
     _LoadedData = new List<Sprite>();
+    DataIndex = new Dictionary<string, int>();
 
     yield return null;
     AB.AssetMediator.ResourceList list = AB.AssetMediator.GetResourceList();
