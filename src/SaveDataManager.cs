@@ -492,9 +492,12 @@ public partial class SaveDataManager : Singleton<SaveDataManager>
         {
             Save(set.Key);
         }
-        foreach (KeyValuePair<System.Type, SaveSet> set in _InGameSave.Dict)
+        if (_InGameSave != null)
         {
-            Save(set.Key);
+            foreach (KeyValuePair<System.Type, SaveSet> set in _InGameSave.Dict)
+            {
+                Save(set.Key);
+            }
         }
         _IsNowSaving = false;
 
