@@ -236,7 +236,7 @@ namespace SaveUtil
             var listidx = (idx * COUNT_BIT) / MAX_BIT;
 
             //配列の要素数が足りなければ拡張する
-            while (listidx >= CountList.Count)
+            while ((idx * COUNT_BIT + COUNT_BIT - 1) / MAX_BIT >= CountList.Count)
             {
                 CountList.Add(0);
             }
@@ -252,6 +252,13 @@ namespace SaveUtil
             listdata |= ndata;
 
             CountList[listidx] = listdata;
+
+            //ワード境界をまたぐ場合は上位ビットを次の要素へいれる
+            if (bitidx + COUNT_BIT > MAX_BIT)
+            {
+                int shift = MAX_BIT - bitidx;
+                CountList[listidx + 1] = (CountList[listidx + 1] & ~(MAX_COUNT >> shift)) | (value >> shift);
+            }
         }
 
         /// <summary>
@@ -263,15 +270,16 @@ namespace SaveUtil
         {
             var bitidx = (idx * COUNT_BIT) % MAX_BIT;
             var listidx = (idx * COUNT_BIT) / MAX_BIT;
-            while (listidx >= CountList.Count)
+            while ((idx * COUNT_BIT + COUNT_BIT - 1) / MAX_BIT >= CountList.Count)
             {
                 CountList.Add(0);
             }
 
-            int bt = CountList[listidx];
+            int bt = (int)((uint)CountList[listidx] >> bitidx);
+            if (bitidx + COUNT_BIT > MAX_BIT) bt |= CountList[listidx + 1] << (MAX_BIT - bitidx);
 
             //ビットシフトで位置あわせして割り当てたビットだけ返す
-            return (bt >> bitidx) & MAX_COUNT;
+            return bt & MAX_COUNT;
         }
     }
 
