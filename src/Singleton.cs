@@ -72,7 +72,7 @@ public class Singleton<T> : UIMonoBehaviour where T : Singleton<T>
   /// </summary>
   protected void DestroyIfHaveInstance()
   {
-      if (Singleton<T>._Instance == null)
+      if (Singleton<T>._Instance == null || Singleton<T>._Instance == this)
       {
           CheckInstance();
           return;
