@@ -7,7 +7,7 @@ using UnityEditor;
 
 #if DEFINE_RELEASE
 #else
-using StillMan;
+using static StillMan;
 #endif
 
 // Still表示用のContoroller用スクリプト.
