@@ -258,6 +258,7 @@ public static class StringExtensions {
 		}
 		var IsBlanketActive = false;
 		var IsReChangeColor = false;
+		var lastTag = "color";
 
 		for( int i = 0; i < self.Length; ++i ) {
 			if( n >= num ) {
@@ -266,9 +267,12 @@ public static class StringExtensions {
 			if( self[i] == '<' ) {
 				IsBlanketActive = true;
 				// Records whether this tag opens rather than closes. Only the last tag read
-				// decides whether "</color>" is appended, even if that opening tag was not a
-				// colour tag.
+				// decides whether a closing tag is appended, and which one.
 				IsReChangeColor = ( self[i + 1] != '/' );
+				var tagEnd = self.IndexOfAny( new[] { '=', '>' }, i + 1 );
+				if( IsReChangeColor && tagEnd >= 0 ) {
+					lastTag = self.Substring( i + 1, tagEnd - i - 1 );
+				}
 			}
 
 			ret += self[i];
@@ -280,7 +284,7 @@ public static class StringExtensions {
 			}
 		}
 		if( IsReChangeColor ) {
-			ret += "</color>";
+			ret += "</" + lastTag + ">";
 		}
 		return ret;
 	}
