@@ -138,11 +138,15 @@ namespace System.Collections.Generic
         /// </summary>
         public void OnAfterDeserialize()
         {
-            // Entries are added to whatever the dictionary already holds; a key repeated in the
-            // list or already present makes Add throw.
+            // The dictionary is emptied and refilled from the lists; a key repeated in the
+            // list makes Add throw.
             if (_Dictionary == null)
             {
                 _Dictionary = new Dictionary<TKey, TValue>();
+            }
+            else
+            {
+                _Dictionary.Clear();
             }
 
             // Only the shorter length is copied, e.g. 4 keys and 3 values give 3 entries.
