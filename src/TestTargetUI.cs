@@ -11,6 +11,7 @@ public class TestTargetUI : MonoBehaviour
     public Camera renderCamera;
     private Vector3 screenPos;
     private GameObject talkBtn;
+    private int lastDrawnFrame;
 
 	// Use this for initialization
 	void Start () 
@@ -34,7 +35,10 @@ public class TestTargetUI : MonoBehaviour
 	// Update is called once per frame
 	void Update () 
     {
-        
+        if (talkBtn != null && Time.frameCount - lastDrawnFrame > 1)
+        {
+            talkBtn.GetComponent<UnityEngine.UI.Button>().interactable = false;
+        }
 	}
 
     /// <summary>
@@ -46,6 +50,7 @@ public class TestTargetUI : MonoBehaviour
         if(Camera.current == renderCamera)
         {
             talkBtn.GetComponent<UnityEngine.UI.Button>().interactable = true;
+            lastDrawnFrame = Time.frameCount;
 
             Debug.Log("screenPos:" + screenPos + "talkBtn" + talkBtn.transform.position + Camera.current);
         }
