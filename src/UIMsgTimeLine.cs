@@ -130,6 +130,7 @@ public class UIMsgTimeLine : UIMonoBehaviour
 		public void AddCurrentSystemLog (MessageData[] log)
 		{
 				ClearTimeLine (ref CurrentNodeList);
+				CurrentLogTopicNum = 0;
 				for (int i = 0; i < log.Length; i++) {
 						AddCurrentLog (log [i]);
 				}
