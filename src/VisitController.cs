@@ -5005,7 +5005,7 @@ public class VisitController : Singleton<VisitController> {
 		int number = GetEpNo();
 
 		if( number == -1 ) { 
-			isTrailerPlayEnd = true; yield break;
+			isTrailerPlayEnd = true; _IsCreateCoroutineEnd = true; yield break;
 		}
 
 		isTrailerPlayEnd = false;
