@@ -83,6 +83,7 @@ public class VoiceController : SoundControllerBase
 
     private bool _IsSampleVoice = false;
     private bool _IsRequestCharactor = false;
+    private bool _IsVoiceCharactor = false;
 
     private UIDef.Chara _OrderChara;
 
@@ -92,6 +93,8 @@ public class VoiceController : SoundControllerBase
     /// </returns>
     protected override bool SetResource()
     {
+        _IsVoiceCharactor = _IsRequestCharactor;
+
         if (IsSetCustomClip)
         {
             return true;
@@ -155,7 +158,7 @@ public class VoiceController : SoundControllerBase
         }
         else
         {
-            Singleton<SoundMan>.Ins.CallBack_VoiceEnd(_IsRequestCharactor);
+            Singleton<SoundMan>.Ins.CallBack_VoiceEnd(_IsVoiceCharactor);
         }
     }
 
