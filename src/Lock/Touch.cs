@@ -167,17 +167,17 @@ namespace Lock
 			}
 
 			const int MOUSE_ID = 0;
-			var up = Input.GetMouseButtonDown(0);
-			var down = Input.GetMouseButtonUp(0);
+			var pressed = Input.GetMouseButtonDown(0);
+			var released = Input.GetMouseButtonUp(0);
 
-			if (up)
+			if (pressed)
 			{
 				var touch = new Touch();
 				touch.Position = Input.mousePosition;
 				touch.Id = MOUSE_ID;
 				_begins.Add(touch);
 			}
-			else if (down)
+			else if (released)
 			{
 				var touch = _begins.Find((x) => { return x.Id == MOUSE_ID; });
 				if (touch == null) touch = _stays.Find((x) => { return x.Id == MOUSE_ID; });
