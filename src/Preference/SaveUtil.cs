@@ -247,14 +247,8 @@ namespace Preference {
                 string relativeName = AbsolutePathToRelativePath(filePath, path);
                 if (isExceptFile(relativeName)) continue;
 
-                if (!string.IsNullOrEmpty(Path.GetDirectoryName(relativeName))) {
-                    if (File.Exists(path + "/" + relativeName)) {
-                        File.Delete(path + "/" + relativeName);
-                    }
-                } else {
-                    if (File.Exists(path + "/" + relativeName)) {
-                        File.Delete(path + "/" + relativeName);
-                    }
+                if (File.Exists(path + "/" + relativeName)) {
+                    File.Delete(path + "/" + relativeName);
                 }
             }
             return true;
