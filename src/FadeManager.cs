@@ -152,9 +152,9 @@ public class FadeManager : Singleton<FadeManager> {
 				if( IsFadeOut() == false ) {
 					Ins.IsFadeActive = false;
 				}
-				FadeType = Type.None;
 				_FadeAlpha = _EndAlpha;
 				FadeState = ( IsFadeOut() ? State.ON : State.OFF );
+				FadeType = Type.None;
 			}
 		}
 		else if( TaskList.Count > 0 ) {

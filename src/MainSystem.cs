@@ -2,8 +2,8 @@
  * Runs the adventure part's shared state as one instance: the chosen character, the current
  * episode stage (EPNowNo), the time of day and the player's accumulated personality and ending
  * points. Awake sets defaults, Start loads the sound and sleep options, and OnTriggerInitialize
- * derives the stage from the scenario in progress and then restores points, time zone and
- * character from save data. ProgressTimeZone moves the clock. A wrap past Night runs the
+ * restores points, time zone and character from save data and then derives the stage from the
+ * scenario in progress. ProgressTimeZone moves the clock. A wrap past Night runs the
  * day-change work, and each step saves and then notifies scenario, gift and event handlers. The
  * Add methods change Accum and write it back at once. The IsTop methods rank those totals, and the
  * picking forms break ties at random.
@@ -320,14 +320,14 @@ public class MainSystem : InitSingleton<MainSystem>
 
 	public override void OnTriggerInitialize()
 	{
+		// セーブデータのロード
+		this.LoadForSaveData();
+
 		// セーブデータよりEP区分を算出
 		this.EPNowNo = this.ScenarioIDToEPSeparate(ScenarioMan.Ins.InProgressID);
 		// EPNowNo is assigned just before this call, so the call sees no change and returns false,
 		// and general event tasks are not regenerated during initialization.
 		this.UpdateEPNowNo(ScenarioMan.Ins.InProgressID);
-
-		// セーブデータのロード
-		this.LoadForSaveData();
 	}
 
 	/// <summary>
@@ -1059,12 +1059,11 @@ public class MainSystem : InitSingleton<MainSystem>
 		switch (type)
 		{
 			case Persona2Type.Truth:
-				// This overload compares the Emotion and Sensation totals in Pers3Kan, not
-				// Pers2Type, and when they are equal both Truth and Romance return true.
-				ret = ret && this.Accum.Pers3Kan[(int)Persona3Kan.Emotion] >= this.Accum.Pers3Kan[(int)Persona3Kan.Sensation];
+				// When the Truth and Romance totals are equal, both return true.
+				ret = ret && this.Accum.Pers2Type[(int)Persona2Type.Truth] >= this.Accum.Pers2Type[(int)Persona2Type.Romance];
 				break;
 			case Persona2Type.Romance:
-				ret = ret && this.Accum.Pers3Kan[(int)Persona3Kan.Sensation] >= this.Accum.Pers3Kan[(int)Persona3Kan.Emotion];
+				ret = ret && this.Accum.Pers2Type[(int)Persona2Type.Romance] >= this.Accum.Pers2Type[(int)Persona2Type.Truth];
 				break;
 			default:
 				ret = false;

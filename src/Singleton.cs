@@ -12,7 +12,6 @@ public class Singleton<T> : UIMonoBehaviour where T : Singleton<T>
   protected static T _Instance;
 
 
-  [HideInInspector]
   public static bool EnableInstance
   {
     // Also needs the cached object's GameObject to be active itself.

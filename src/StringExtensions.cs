@@ -203,9 +203,8 @@ public static class StringExtensions {
 	}
 
 	public static int CountString( this string self, string s ) {
-		// The result is the number of characters removed, not the number of matches: "abab" with
-		// "ab" gives 4.
-		return self.Length - self.Replace( s, string.Empty ).Length;
+		// Counts non-overlapping matches by the characters removed: "abab" with "ab" gives 2.
+		return ( self.Length - self.Replace( s, string.Empty ).Length ) / s.Length;
 	}
 
 	/// <summary>

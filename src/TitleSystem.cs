@@ -321,13 +321,12 @@ public class TitleSystem : UIMonoBehaviour, IEventSystemHandler, ISceneEventHand
     //---------------------
     private bool _IsOpenDetail = false ;
     /// <summary>
-    /// The open flag is set before the scroll check, so a tap during scrolling still marks the
-    /// panel open.
+    /// Ignored while the scroll moves; otherwise the open flag is set before the panel opens.
     /// </summary>
     public void openCharacterDetail() {
-        _IsOpenDetail = true ;
-
         if( _Scroll.IsScroll ) return ;
+
+        _IsOpenDetail = true ;
 
         _Scroll.SetCanTap( _IsOpenDetail == false ) ;
 

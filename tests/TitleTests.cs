@@ -65,6 +65,10 @@ namespace Tests
             var run = ToCharacterSelect(new Run());
             Assert.Contains("ButtonL [Button] [hidden]", run.Screen);
 
+            // A tap on the profile while the scroll still moves is ignored and leaves the arrows working.
+            run.Do("send Title/Canvas setSelectedCharacterAoi", "frames 1", "send Title/Canvas openCharacterDetail", "frames 60", "send Title/Canvas setSelectedCharacterHaruto", "frames 60");
+            Assert.Contains("ButtonL [Button] [hidden]", run.Screen);
+
             run.Do("send Title/Canvas setSelectedCharacterAoi", "frames 60", "send Title/Canvas openCharacterDetail", "frames 30");
             Assert.Contains("ButtonR [Button] [hidden]", run.Screen);
             Assert.Contains("Character00 [hidden]", run.Screen);
